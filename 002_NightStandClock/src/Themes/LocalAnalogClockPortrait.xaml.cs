@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+
+namespace NightStandClock.Themes
+{
+    public partial class LocalAnalogClockPortrait : BaseThemedClock
+    {
+        // Constructor
+        public LocalAnalogClockPortrait()
+        {
+            InitializeComponent();
+
+            Loaded += AnalogClockLandscapeLoaded;
+        }
+
+        private void AnalogClockLandscapeLoaded(object sender, RoutedEventArgs e)
+        {
+        }
+
+        private void InfoButtonClick(object sender, RoutedEventArgs e)
+        {
+            RaiseNavigateSettingsEvent();
+        }
+    }
+}
