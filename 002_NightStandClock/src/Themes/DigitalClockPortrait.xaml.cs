@@ -4,9 +4,7 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using Micro = Microsoft.Phone.Info;
 using System.Windows.Controls.Primitives;
 
 namespace NightStandClock.Themes

@@ -15,7 +15,6 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using FlurryWP7SDK.Models;
 using Microsoft.Phone.Scheduler;
-using NightStandClock.Views;
 
 namespace NightStandClock.ViewModels
 {

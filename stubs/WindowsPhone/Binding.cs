@@ -1,0 +1,192 @@
+/*
+ * Stand-in for Silverlight's data binding (System.Windows.Data): Path (dotted, with [n] indexers),
+ * Mode, Converter, ConverterParameter and Source, following property and collection changes.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Globalization;
+using System.Reflection;
+
+namespace System.Windows.Data
+{
+    public interface IValueConverter
+    {
+        object Convert(object value, Type targetType, object parameter, CultureInfo culture);
+        object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
+    }
+
+    public enum BindingMode
+    {
+        OneWay, OneTime, TwoWay
+    }
+
+    public class Binding
+    {
+        public Binding() { }
+
+        public Binding(string path)
+        {
+            Path = new PropertyPath(path);
+        }
+
+        public PropertyPath Path { get; set; }
+        public BindingMode Mode { get; set; }
+        public IValueConverter Converter { get; set; }
+        public object ConverterParameter { get; set; }
+        public object Source { get; set; }
+    }
+
+    public class BindingExpression
+    {
+        private readonly DependencyObject _target;
+        private readonly DependencyProperty _property;
+        private readonly List<Action> _detach = new List<Action>();
+        private object _leafObject;
+        private string _leafSegment;
+
+        internal BindingExpression(DependencyObject target, DependencyProperty property, Binding binding)
+        {
+            _target = target;
+            _property = property;
+            ParentBinding = binding;
+        }
+
+        public Binding ParentBinding { get; private set; }
+
+        internal void Detach()
+        {
+            foreach (var action in _detach) action();
+            _detach.Clear();
+        }
+
+        private object Source
+        {
+            get
+            {
+                if (ParentBinding.Source != null) return ParentBinding.Source;
+                var element = _target as FrameworkElement;
+                if (element != null && _property == FrameworkElement.DataContextProperty)
+                {
+                    return element.Parent != null ? element.Parent.InheritedDataContext : null;
+                }
+                return _target.InheritedDataContext;
+            }
+        }
+
+        /// <summary>Reads the source again and sets the target from it.</summary>
+        internal void Refresh()
+        {
+            Detach();
+            object value = Source;
+            var path = ParentBinding.Path != null ? ParentBinding.Path.Path : null;
+            _leafObject = null;
+            _leafSegment = null;
+            // A source that is missing, or a null part way along the path, leaves the target at
+            // its default without calling the converter.
+            var resolved = value != null;
+            if (resolved && !string.IsNullOrEmpty(path) && path != ".")
+            {
+                var segments = Split(path);
+                for (var i = 0; i < segments.Count; i++)
+                {
+                    if (value == null)
+                    {
+                        resolved = false;
+                        break;
+                    }
+                    Listen(value, segments[i]);
+                    _leafObject = value;
+                    _leafSegment = segments[i];
+                    value = Read(value, segments[i]);
+                }
+            }
+            if (!resolved)
+            {
+                _target.SetValueCore(_property, _property.DefaultValue);
+                return;
+            }
+            if (ParentBinding.Converter != null)
+            {
+                value = ParentBinding.Converter.Convert(value, _property.PropertyType, ParentBinding.ConverterParameter, CultureInfo.CurrentCulture);
+            }
+            _target.SetValueCore(_property, XamlValues.Coerce(value, _property.PropertyType));
+        }
+
+        /// <summary>Writes a changed target value back to the source (TwoWay).</summary>
+        internal void UpdateSource(object value)
+        {
+            if (_leafObject == null || _leafSegment == null || _leafSegment.StartsWith("[")) return;
+            var property = _leafObject.GetType().GetProperty(_leafSegment);
+            if (property == null || !property.CanWrite) return;
+            if (ParentBinding.Converter != null)
+            {
+                value = ParentBinding.Converter.ConvertBack(value, property.PropertyType, ParentBinding.ConverterParameter, CultureInfo.CurrentCulture);
+            }
+            property.SetValue(_leafObject, XamlValues.Coerce(value, property.PropertyType), null);
+        }
+
+        private static List<string> Split(string path)
+        {
+            var segments = new List<string>();
+            foreach (var part in path.Split('.'))
+            {
+                var bracket = part.IndexOf('[');
+                if (bracket > 0)
+                {
+                    segments.Add(part.Substring(0, bracket));
+                    segments.Add(part.Substring(bracket));
+                }
+                else if (part.Length > 0)
+                {
+                    segments.Add(part);
+                }
+            }
+            return segments;
+        }
+
+        private static object Read(object value, string segment)
+        {
+            if (segment.StartsWith("["))
+            {
+                var index = int.Parse(segment.Trim('[', ']'), CultureInfo.InvariantCulture);
+                var text = value as string;
+                if (text != null) return index < text.Length ? (object)text[index] : null;
+                var list = value as IList;
+                if (list != null) return index < list.Count ? list[index] : null;
+                return null;
+            }
+            var dependencyObject = value as DependencyObject;
+            if (dependencyObject != null)
+            {
+                var dp = DependencyProperty.Find(value.GetType(), segment);
+                if (dp != null) return dependencyObject.GetValue(dp);
+            }
+            var property = value.GetType().GetProperty(segment, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+            return property != null ? property.GetValue(property.GetGetMethod().IsStatic ? null : value, null) : null;
+        }
+
+        private void Listen(object value, string segment)
+        {
+            var notify = value as INotifyPropertyChanged;
+            if (notify != null && !segment.StartsWith("["))
+            {
+                PropertyChangedEventHandler handler = (s, e) =>
+                {
+                    if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == segment) Refresh();
+                };
+                notify.PropertyChanged += handler;
+                _detach.Add(() => notify.PropertyChanged -= handler);
+            }
+            var collection = value as INotifyCollectionChanged;
+            if (collection != null && segment.StartsWith("["))
+            {
+                NotifyCollectionChangedEventHandler handler = (s, e) => Refresh();
+                collection.CollectionChanged += handler;
+                _detach.Add(() => collection.CollectionChanged -= handler);
+            }
+        }
+    }
+}

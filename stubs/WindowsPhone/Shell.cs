@@ -1,0 +1,262 @@
+/*
+ * Stand-in for the phone's shell services (Microsoft.Phone.Shell, .Tasks, .Marketplace,
+ * .Scheduler): the app lifecycle, the Start tile, the tasks that leave the app (handed to the
+ * phone's user), the store licence (always a trial here) and the scheduled alarms.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using WindowsPhone;
+
+namespace Microsoft.Phone.Shell
+{
+    public enum IdleDetectionMode
+    {
+        Enabled, Disabled
+    }
+
+    public class LaunchingEventArgs : EventArgs
+    {
+    }
+
+    public class ActivatedEventArgs : EventArgs
+    {
+        public ActivatedEventArgs(bool isApplicationInstancePreserved)
+        {
+            IsApplicationInstancePreserved = isApplicationInstancePreserved;
+        }
+
+        public bool IsApplicationInstancePreserved { get; private set; }
+    }
+
+    public class DeactivatedEventArgs : EventArgs
+    {
+    }
+
+    public class ClosingEventArgs : EventArgs
+    {
+    }
+
+    public class PhoneApplicationService : IApplicationService
+    {
+        public static PhoneApplicationService Current { get; private set; }
+
+        public IdleDetectionMode UserIdleDetectionMode { get; set; }
+
+        public event EventHandler<LaunchingEventArgs> Launching;
+        public event EventHandler<ActivatedEventArgs> Activated;
+        public event EventHandler<DeactivatedEventArgs> Deactivated;
+        public event EventHandler<ClosingEventArgs> Closing;
+
+        public void StartService(ApplicationServiceContext context)
+        {
+            Current = this;
+        }
+
+        public void StopService()
+        {
+        }
+
+        internal void RaiseLaunching()
+        {
+            if (Launching != null) Launching(this, new LaunchingEventArgs());
+        }
+
+        internal void RaiseActivated(bool preserved)
+        {
+            if (Activated != null) Activated(this, new ActivatedEventArgs(preserved));
+        }
+
+        internal void RaiseDeactivated()
+        {
+            if (Deactivated != null) Deactivated(this, new DeactivatedEventArgs());
+        }
+
+        internal void RaiseClosing()
+        {
+            if (Closing != null) Closing(this, new ClosingEventArgs());
+        }
+    }
+
+    public abstract class ShellTileData
+    {
+        public string Title { get; set; }
+    }
+
+    public class StandardTileData : ShellTileData
+    {
+        public Uri BackgroundImage { get; set; }
+        public int? Count { get; set; }
+        public string BackTitle { get; set; }
+        public Uri BackBackgroundImage { get; set; }
+        public string BackContent { get; set; }
+    }
+
+    /// <summary>The app's tile on Start. Its front and back are elements the app drew.</summary>
+    public class ShellTile
+    {
+        private static readonly List<ShellTile> _activeTiles = new List<ShellTile> { new ShellTile { NavigationUri = new Uri("/", UriKind.Relative) } };
+
+        public static IEnumerable<ShellTile> ActiveTiles
+        {
+            get { return _activeTiles; }
+        }
+
+        public Uri NavigationUri { get; private set; }
+
+        internal UIElement Front { get; set; }
+        internal UIElement Back { get; set; }
+        internal string BackContent { get; set; }
+
+        public void Update(ShellTileData data)
+        {
+            var standard = data as StandardTileData;
+            if (standard == null) return;
+            // A back image that is not in the package shows nothing, so the back is blank.
+            if (standard.BackBackgroundImage != null) Back = null;
+            if (standard.BackContent != null) BackContent = standard.BackContent;
+        }
+    }
+}
+
+namespace Microsoft.Phone.Tasks
+{
+    public class EmailComposeTask
+    {
+        public string To { get; set; }
+        public string Subject { get; set; }
+        public string Body { get; set; }
+
+        public void Show()
+        {
+            WindowsPhone.Phone.ShowTask("email to " + To + ", subject \"" + Subject + "\"");
+        }
+    }
+
+    public class WebBrowserTask
+    {
+        public Uri Uri { get; set; }
+
+        public void Show()
+        {
+            WindowsPhone.Phone.ShowTask("browser " + Uri);
+        }
+    }
+
+    public class MarketplaceReviewTask
+    {
+        public void Show()
+        {
+            WindowsPhone.Phone.ShowTask("store review page of this app");
+        }
+    }
+
+    public class MarketplaceSearchTask
+    {
+        public string SearchTerms { get; set; }
+
+        public void Show()
+        {
+            WindowsPhone.Phone.ShowTask("store search \"" + SearchTerms + "\"");
+        }
+    }
+
+    public class MarketplaceDetailTask
+    {
+        public string ContentIdentifier { get; set; }
+
+        public void Show()
+        {
+            WindowsPhone.Phone.ShowTask("store page of " + (ContentIdentifier ?? "this app"));
+        }
+    }
+}
+
+namespace Microsoft.Phone.Marketplace
+{
+    /// <summary>The store's licence for the app. The store answers unpaid: a trial.</summary>
+    public sealed class LicenseInformation
+    {
+        internal static bool Paid;
+
+        public bool IsTrial()
+        {
+            return !Paid;
+        }
+    }
+}
+
+namespace Microsoft.Phone.Scheduler
+{
+    public enum RecurrenceInterval
+    {
+        None, Daily, Weekly, Monthly, EndOfMonth, Yearly
+    }
+
+    public abstract class ScheduledAction
+    {
+        protected ScheduledAction(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+        public DateTime BeginTime { get; set; }
+    }
+
+    public abstract class ScheduledNotification : ScheduledAction
+    {
+        protected ScheduledNotification(string name) : base(name) { }
+
+        public string Content { get; set; }
+        public RecurrenceInterval RecurrenceType { get; set; }
+    }
+
+    public sealed class Alarm : ScheduledNotification
+    {
+        public Alarm(string name) : base(name) { }
+
+        public Uri Sound { get; set; }
+
+        public override string ToString()
+        {
+            return string.Format("{0}: {1:yyyy-MM-dd HH:mm} {2} \"{3}\" {4}", Name, BeginTime, RecurrenceType, Content, Sound);
+        }
+    }
+
+    /// <summary>The phone's own list of scheduled actions, kept by name.</summary>
+    public static class ScheduledActionService
+    {
+        private static readonly List<ScheduledAction> _actions = new List<ScheduledAction>();
+
+        public static void Add(ScheduledAction action)
+        {
+            lock (_actions)
+            {
+                if (_actions.Any(a => a.Name == action.Name))
+                    throw new InvalidOperationException("A scheduled action named " + action.Name + " already exists.");
+                _actions.Add(action);
+            }
+        }
+
+        public static ScheduledAction Find(string name)
+        {
+            lock (_actions) return _actions.FirstOrDefault(a => a.Name == name);
+        }
+
+        public static void Remove(string name)
+        {
+            lock (_actions)
+            {
+                if (_actions.RemoveAll(a => a.Name == name) == 0)
+                    throw new InvalidOperationException("No scheduled action named " + name);
+            }
+        }
+
+        internal static List<ScheduledAction> All()
+        {
+            lock (_actions) return new List<ScheduledAction>(_actions);
+        }
+    }
+}

@@ -1,0 +1,56 @@
+/*
+ * Starting the app on the phone: the trial screen first, then the default face with the time.
+ */
+using System;
+using System.Globalization;
+using System.IO;
+using WindowsPhone;
+using Xunit;
+
+namespace NightStandClock.Tests
+{
+    public class AppStartTests
+    {
+        [Fact]
+        public void StartsOnTheTrialScreenThenShowsTheCurrentTimeOnTheLedFace()
+        {
+            using (var phone = new PhoneSession())
+            {
+                phone.Start();
+                Assert.Contains("\"CONTINUE TRIAL\"", phone.Screen);
+                Assert.Contains("\"BUY\"", phone.Screen);
+
+                Phone.Tap("CONTINUE TRIAL");
+                var before = DateTime.Now;
+                var hours = phone.Shown("hoursLed");
+                var minutes = phone.Shown("minutesLed");
+
+                Assert.DoesNotContain("CONTINUE TRIAL", phone.Screen);
+                Assert.Contains(hours + ":" + minutes, new[] { before.AddMinutes(-1).ToString("hh:mm"), before.ToString("hh:mm") });
+            }
+        }
+
+        [Fact]
+        public void ClosingWithBackSavesTheSettingsAndTheNextStartRestoresThem()
+        {
+            using (var phone = new PhoneSession())
+            {
+                phone.Start();
+                Phone.Tap("CONTINUE TRIAL");
+                Phone.Invoke(() => App.ViewModel.Use24HoursMode = true);
+                Phone.Back();
+
+                Assert.False(Phone.IsRunning);
+                Assert.True(File.Exists(Path.Combine(phone.Storage, "ApplicationSettings.xml")));
+
+                // What the app held in memory is gone with its process; the file keeps the choice.
+                App.ViewModel.Use24HoursMode = false;
+                phone.Start();
+                Phone.Tap("CONTINUE TRIAL");
+                var now = DateTime.Now;
+                Assert.Contains(phone.Shown("hoursLed"), new[] { now.AddMinutes(-1).ToString("HH"), now.ToString("HH") });
+                Assert.True(Phone.Invoke(() => App.ViewModel.Use24HoursMode));
+            }
+        }
+    }
+}

@@ -1,0 +1,52 @@
+/*
+ * Starts the app on the stand-in phone with an empty storage folder of its own, as a new user
+ * would, and stops it afterwards. Tests run one at a time: the app's view model and settings are
+ * static, as on the phone.
+ */
+using System;
+using System.IO;
+using System.Linq;
+using WindowsPhone;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NightStandClock.Tests
+{
+    public sealed class PhoneSession : IDisposable
+    {
+        public PhoneSession()
+        {
+            Storage = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("PHONE_STORAGE", Storage);
+        }
+
+        public string Storage { get; private set; }
+
+        /// <summary>Starts (or starts again) the app, keeping this session's storage.</summary>
+        public void Start()
+        {
+            Phone.Start(() => new App());
+        }
+
+        public string Screen
+        {
+            get { return Phone.Screen(); }
+        }
+
+        /// <summary>The text shown by the element of that name.</summary>
+        public string Shown(string name)
+        {
+            var line = Screen.Split('\n').FirstOrDefault(l => l.Contains("#" + name + " "));
+            Assert.True(line != null, "nothing named " + name + " on\n" + Screen);
+            var start = line.IndexOf('"');
+            return start < 0 ? string.Empty : line.Substring(start + 1, line.IndexOf('"', start + 1) - start - 1);
+        }
+
+        public void Dispose()
+        {
+            Phone.Stop();
+            if (Directory.Exists(Storage)) Directory.Delete(Storage, true);
+        }
+    }
+}
