@@ -5,6 +5,7 @@
  */
 using System;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using WindowsPhone;
 using Xunit;
@@ -19,6 +20,7 @@ namespace NightStandClock.Tests
         {
             Storage = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("PHONE_STORAGE", Storage);
+            IsolatedStorageSettings.Reload();
         }
 
         public string Storage { get; private set; }

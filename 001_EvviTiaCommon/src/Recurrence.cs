@@ -558,8 +558,10 @@ namespace EvviTia.Common
 				var checkIntervals = new TimeSpanPeriodPoints(StartDateTime, timeSpan);
 				var interval = new DateTimeInterval(from, to);
 
+				// The grid runs both ways from its zero point, so it is cut at StartDateTime, as
+				// the iterative check starts there.
 				if (EndMode == RecurrenceEndMode.NoEnd)
-					return !checkIntervals.ContainsPoints(interval);
+					return !new IntervalFixedTimePoints(checkIntervals, new DateTimeInterval(StartDateTime, DateTime.MaxValue)).ContainsPoints(interval);
 				if (EndMode == RecurrenceEndMode.EndDate)
 				{
 					// Here EndDateTime is used as given, not extended to the following midnight as

@@ -50,10 +50,11 @@ namespace PhoneHost
         private static void Run(Action action)
         {
             var task = Task.Run(action);
-            while (!task.Wait(50) && !_boxOpen)
+            while (!task.IsCompleted && !_boxOpen)
             {
+                Thread.Sleep(20);
             }
-            if (task.IsFaulted) Console.WriteLine("! " + task.Exception.GetBaseException().Message);
+            if (task.IsFaulted) Console.WriteLine("! " + task.Exception.GetBaseException());
         }
 
         private static void Command(string line)

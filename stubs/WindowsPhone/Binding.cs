@@ -100,7 +100,11 @@ namespace System.Windows.Data
                     Listen(value, segments[i]);
                     _leafObject = value;
                     _leafSegment = segments[i];
-                    value = Read(value, segments[i]);
+                    if (!TryRead(ref value, segments[i]))
+                    {
+                        resolved = false;
+                        break;
+                    }
                 }
             }
             if (!resolved)
@@ -147,25 +151,30 @@ namespace System.Windows.Data
             return segments;
         }
 
-        private static object Read(object value, string segment)
+        /// <summary>Reads one step of the path; false when the object has no such member.</summary>
+        private static bool TryRead(ref object value, string segment)
         {
             if (segment.StartsWith("["))
             {
                 var index = int.Parse(segment.Trim('[', ']'), CultureInfo.InvariantCulture);
                 var text = value as string;
-                if (text != null) return index < text.Length ? (object)text[index] : null;
                 var list = value as IList;
-                if (list != null) return index < list.Count ? list[index] : null;
-                return null;
+                if (text != null) value = index < text.Length ? (object)text[index] : null;
+                else if (list != null) value = index < list.Count ? list[index] : null;
+                else return false;
+                return true;
             }
             var dependencyObject = value as DependencyObject;
-            if (dependencyObject != null)
+            var dp = dependencyObject != null ? DependencyProperty.Find(value.GetType(), segment) : null;
+            if (dp != null)
             {
-                var dp = DependencyProperty.Find(value.GetType(), segment);
-                if (dp != null) return dependencyObject.GetValue(dp);
+                value = dependencyObject.GetValue(dp);
+                return true;
             }
             var property = value.GetType().GetProperty(segment, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy);
-            return property != null ? property.GetValue(property.GetGetMethod().IsStatic ? null : value, null) : null;
+            if (property == null) return false;
+            value = property.GetValue(property.GetGetMethod().IsStatic ? null : value, null);
+            return true;
         }
 
         private void Listen(object value, string segment)

@@ -74,6 +74,16 @@ namespace System.Windows
             return Register(name, propertyType, ownerType, defaultMetadata);
         }
 
+        /// <summary>The string properties that the app's own types (not the phone's) declare.</summary>
+        internal static List<DependencyProperty> DeclaredByApp(Type type)
+        {
+            var phone = typeof(DependencyProperty).Assembly;
+            lock (_registered)
+            {
+                return _registered.FindAll(p => p.PropertyType == typeof(string) && p.OwnerType.Assembly != phone && p.OwnerType.IsAssignableFrom(type));
+            }
+        }
+
         /// <summary>Finds the property named so on the type or one of its base types.</summary>
         internal static DependencyProperty Find(Type type, string name)
         {

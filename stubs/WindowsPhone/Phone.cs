@@ -247,6 +247,11 @@ namespace WindowsPhone
             var parts = new List<string>();
             var text = TextOf(element);
             if (text != null) parts.Add("\"" + text + "\"");
+            foreach (var property in DependencyProperty.DeclaredByApp(element.GetType()))
+            {
+                var value = element.GetValue(property) as string;
+                if (!string.IsNullOrEmpty(value) && property.Name != "Text") parts.Add(property.Name + " \"" + value + "\"");
+            }
             var toggle = element as ToggleButton;
             if (toggle != null) parts.Add(toggle.IsChecked == true ? "[on]" : "[off]");
             var choice = element as IUserChoice;
@@ -255,6 +260,8 @@ namespace WindowsPhone
             if (image != null && image.Source != null) parts.Add("image " + image.Source);
             var rotation = element.RenderTransform as System.Windows.Media.RotateTransform;
             if (rotation != null) parts.Add("rotated " + rotation.Angle.ToString(CultureInfo.InvariantCulture));
+            var scale = element.RenderTransform as System.Windows.Media.ScaleTransform;
+            if (scale != null) parts.Add("scaled " + scale.ScaleX.ToString(CultureInfo.InvariantCulture));
             if (element.Opacity != 1.0) parts.Add("opacity " + element.Opacity.ToString("0.##", CultureInfo.InvariantCulture));
             var header = element as PivotItem;
             if (header != null) parts.Add("pivot \"" + header.Header + "\"");
@@ -273,7 +280,9 @@ namespace WindowsPhone
             }
             var content = element as ContentControl;
             if (content != null && content.Content != null && !(content.Content is UIElement)) return Convert.ToString(content.Content, CultureInfo.CurrentCulture);
-            return null;
+            var headerProperty = DependencyProperty.Find(element.GetType(), "Header");
+            var header = headerProperty != null ? element.GetValue(headerProperty) : null;
+            return header is string && !(element is PivotItem) ? (string)header : null;
         }
 
         private static UIElement Find(string nameOrText)
