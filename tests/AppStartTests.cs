@@ -21,12 +21,14 @@ namespace NightStandClock.Tests
                 Assert.Contains("\"BUY\"", phone.Screen);
 
                 Phone.Tap("CONTINUE TRIAL");
-                var before = DateTime.Now;
+                PhoneSession.AwayFromMinuteTurn();
+                Phone.Wait(1.2);
+                var now = DateTime.Now;
                 var hours = phone.Shown("hoursLed");
                 var minutes = phone.Shown("minutesLed");
 
                 Assert.DoesNotContain("CONTINUE TRIAL", phone.Screen);
-                Assert.Contains(hours + ":" + minutes, new[] { before.AddMinutes(-1).ToString("hh:mm"), before.ToString("hh:mm") });
+                Assert.Equal(now.ToString("hh:mm"), hours + ":" + minutes);
             }
         }
 
@@ -47,8 +49,9 @@ namespace NightStandClock.Tests
                 App.ViewModel.Use24HoursMode = false;
                 phone.Start();
                 Phone.Tap("CONTINUE TRIAL");
-                var now = DateTime.Now;
-                Assert.Contains(phone.Shown("hoursLed"), new[] { now.AddMinutes(-1).ToString("HH"), now.ToString("HH") });
+                PhoneSession.AwayFromMinuteTurn();
+                Phone.Wait(1.2);
+                Assert.Equal(DateTime.Now.ToString("HH"), phone.Shown("hoursLed"));
                 Assert.True(Phone.Invoke(() => App.ViewModel.Use24HoursMode));
             }
         }

@@ -31,6 +31,19 @@ namespace NightStandClock.Tests
             Phone.Start(() => new App());
         }
 
+        /// <summary>Starts the app and dismisses the trial screen.</summary>
+        public void StartPastTrial()
+        {
+            Start();
+            Phone.Tap("CONTINUE TRIAL");
+        }
+
+        /// <summary>Waits while a minute is about to turn, so a face's last tick and the clock agree.</summary>
+        public static void AwayFromMinuteTurn()
+        {
+            while (DateTime.Now.Second >= 57 || DateTime.Now.Second < 2) System.Threading.Thread.Sleep(200);
+        }
+
         public string Screen
         {
             get { return Phone.Screen(); }

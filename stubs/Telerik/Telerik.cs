@@ -133,7 +133,7 @@ namespace Telerik.Windows.Controls
     /// <summary>Shows its selected item (or a summary of several); the user chooses from its items.</summary>
     public class RadListPicker : Control, IUserChoice
     {
-        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(RadListPicker), null);
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(RadListPicker), new PropertyMetadata(null, OnItemsSourceChanged));
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(RadListPicker), null);
         public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(RadListPicker), null);
         public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Register("ItemTemplate", typeof(DataTemplate), typeof(RadListPicker), null);
@@ -175,6 +175,17 @@ namespace Telerik.Windows.Controls
 
         public event EventHandler<ListPickerStateChangedEventArgs> StateChanged;
 
+        /// <summary>A single-choice picker starts on its first item (without telling a binding).</summary>
+        private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var picker = (RadListPicker)d;
+            var items = e.NewValue as IEnumerable;
+            if (picker.SelectionMode == SelectionMode.Single && picker.SelectedItem == null && items != null)
+            {
+                picker.SetValueCore(SelectedItemProperty, items.Cast<object>().FirstOrDefault());
+            }
+        }
+
         public string ShownValue
         {
             get
@@ -192,10 +203,14 @@ namespace Telerik.Windows.Controls
         /// <summary>The user opens the list, taps the items (comma separated) and closes it.</summary>
         public void Choose(string value)
         {
-            RaiseStateChanged();
             var items = ItemsSource.Cast<object>().ToList();
             var chosen = value.Split(',').Select(v => v.Trim()).Where(v => v.Length > 0)
-                .Select(v => items.First(i => string.Equals(Display(i), v, StringComparison.OrdinalIgnoreCase))).ToList();
+                .Select(v => items.FirstOrDefault(i => string.Equals(Display(i), v, StringComparison.OrdinalIgnoreCase))).ToList();
+            if (chosen.Count == 0 || chosen.Contains(null) || (SelectionMode == SelectionMode.Single && chosen.Count > 1))
+            {
+                throw new PhoneInputException(Name + " offers " + string.Join(", ", items.Select(Display)));
+            }
+            RaiseStateChanged();
             if (SelectionMode == SelectionMode.Multiple)
             {
                 SelectedItems.Clear();
@@ -203,7 +218,7 @@ namespace Telerik.Windows.Controls
             }
             else
             {
-                SelectedItem = chosen.Single();
+                SelectedItem = chosen[0];
             }
             RaiseStateChanged();
         }
@@ -256,7 +271,8 @@ namespace Telerik.Windows.Controls
 
         public void Choose(string value)
         {
-            var time = TimeSpan.ParseExact(value, "h\\:mm", CultureInfo.InvariantCulture);
+            TimeSpan time;
+            if (!TimeSpan.TryParseExact(value, "h\\:mm", CultureInfo.InvariantCulture, out time)) throw new PhoneInputException("A time is HH:mm");
             Value = (Value.HasValue ? Value.Value.Date : DateTime.Today) + time;
         }
     }

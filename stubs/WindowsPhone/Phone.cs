@@ -39,6 +39,12 @@ namespace WindowsPhone
         void Choose(string value);
     }
 
+    /// <summary>The user asked for something the screen does not offer; the app goes on.</summary>
+    public class PhoneInputException : Exception
+    {
+        public PhoneInputException(string message) : base(message) { }
+    }
+
     public static class Phone
     {
         private static readonly List<string> _record = new List<string>();
@@ -108,11 +114,19 @@ namespace WindowsPhone
             Settle();
         }
 
+        /// <summary>Ends the app's process: its pages are torn down (Unloaded) and its UI thread ends.</summary>
         public static void Stop()
         {
+            if (_running) Invoke(TearDown);
             _running = false;
             if (_thread != null && _thread != Thread.CurrentThread) _thread.Join();
             _thread = null;
+        }
+
+        private static void TearDown()
+        {
+            var root = Application.Current != null ? Application.Current.RootVisual as FrameworkElement : null;
+            if (root != null) root.RaiseUnloaded();
         }
 
         private static string StartPage(Application app)
@@ -151,6 +165,10 @@ namespace WindowsPhone
                 {
                     action();
                     done.SetResult(true);
+                }
+                catch (PhoneInputException ex)
+                {
+                    done.SetException(ex);
                 }
                 catch (Exception ex)
                 {
@@ -215,7 +233,7 @@ namespace WindowsPhone
                 var page = Page;
                 if (page == null) return "(nothing shown)";
                 text.AppendLine(page.GetType().Name + " (" + page.Orientation + ")");
-                Describe(page, 1, text);
+                foreach (var child in Visible(page)) Describe(child, 1, text);
                 if (page.ApplicationBar != null && page.ApplicationBar.IsVisible)
                 {
                     text.AppendLine("app bar: " + string.Join(" | ", page.ApplicationBar.Buttons.OfType<ApplicationBarIconButton>().Select(b => b.Text)));
@@ -266,7 +284,8 @@ namespace WindowsPhone
             var header = element as PivotItem;
             if (header != null) parts.Add("pivot \"" + header.Header + "\"");
             var name = framework != null && !string.IsNullOrEmpty(framework.Name) ? "#" + framework.Name : null;
-            if (parts.Count == 0 && name == null) return null;
+            var appType = element.GetType().Assembly != typeof(Phone).Assembly;
+            if (parts.Count == 0 && name == null && !appType) return null;
             return element.GetType().Name + (name != null ? " " + name : string.Empty) + (parts.Count > 0 ? " " + string.Join(" ", parts) : string.Empty);
         }
 
@@ -306,7 +325,7 @@ namespace WindowsPhone
         private static T Found<T>(string nameOrText) where T : class
         {
             var found = Find(nameOrText) as T;
-            if (found == null) throw new ArgumentException("Nothing on the screen named or showing " + nameOrText);
+            if (found == null) throw new PhoneInputException("Nothing on the screen named or showing " + nameOrText);
             return found;
         }
 
@@ -330,7 +349,7 @@ namespace WindowsPhone
             {
                 var bar = Page.ApplicationBar;
                 var button = bar != null && bar.IsVisible ? bar.Buttons.OfType<ApplicationBarIconButton>().FirstOrDefault(b => b.Text == text) : null;
-                if (button == null) throw new ArgumentException("No app bar button " + text);
+                if (button == null) throw new PhoneInputException("No app bar button " + text);
                 button.PerformClick();
             });
             Settle();
@@ -352,8 +371,10 @@ namespace WindowsPhone
         {
             Invoke(() =>
             {
-                var pivot = FindAll(Page).OfType<Pivot>().First();
-                pivot.Select(pivot.Items.OfType<PivotItem>().First(i => Convert.ToString(i.Header, CultureInfo.CurrentCulture) == header));
+                var pivot = FindAll(Page).OfType<Pivot>().FirstOrDefault();
+                var item = pivot == null ? null : pivot.Items.OfType<PivotItem>().FirstOrDefault(i => Convert.ToString(i.Header, CultureInfo.CurrentCulture) == header);
+                if (item == null) throw new PhoneInputException("No pivot item " + header);
+                pivot.Select(item);
             });
         }
 
@@ -416,6 +437,7 @@ namespace WindowsPhone
                 PhoneApplicationService.Current.RaiseClosing();
                 foreach (var service in Application.Current.ApplicationLifetimeObjects.OfType<IApplicationService>()) service.StopService();
                 Tell("the app closed");
+                TearDown();
                 _running = false;
             });
         }
