@@ -45,8 +45,6 @@ namespace NightStandClock.Tests
                 Assert.False(Phone.IsRunning);
                 Assert.True(File.Exists(Path.Combine(phone.Storage, "ApplicationSettings.xml")));
 
-                // What the app held in memory is gone with its process; the file keeps the choice.
-                App.ViewModel.Use24HoursMode = false;
                 phone.Start();
                 Phone.Tap("CONTINUE TRIAL");
                 PhoneSession.AwayFromMinuteTurn();

@@ -7,6 +7,7 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Reflection;
 using WindowsPhone;
 using Xunit;
 
@@ -28,6 +29,8 @@ namespace NightStandClock.Tests
         /// <summary>Starts (or starts again) the app, keeping this session's storage.</summary>
         public void Start()
         {
+            // A new process: the app's static view model is created afresh.
+            typeof(App).GetField("_viewModel", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Phone.Start(() => new App());
         }
 
