@@ -440,6 +440,7 @@ namespace WindowsPhone
                 TearDown();
                 _running = false;
             });
+            Settle();
         }
 
         /// <summary>Presses Start: the app is deactivated, its instance kept.</summary>

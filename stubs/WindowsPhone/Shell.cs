@@ -1,11 +1,15 @@
 /*
  * Stand-in for the phone's shell services (Microsoft.Phone.Shell, .Tasks, .Marketplace,
  * .Scheduler): the app lifecycle, the Start tile, the tasks that leave the app (handed to the
- * phone's user), the store licence (always a trial here) and the scheduled alarms.
+ * phone's user), the store licence (always a trial here) and the scheduled alarms, kept in the
+ * phone's storage folder.
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using System.Windows;
 using WindowsPhone;
 
@@ -225,38 +229,66 @@ namespace Microsoft.Phone.Scheduler
         }
     }
 
-    /// <summary>The phone's own list of scheduled actions, kept by name.</summary>
+    /// <summary>The phone's own list of scheduled alarms, kept by name in the phone's storage folder.</summary>
     public static class ScheduledActionService
     {
-        private static readonly List<ScheduledAction> _actions = new List<ScheduledAction>();
+        private static readonly object _lock = new object();
+
+        private static string FilePath
+        {
+            get { return Path.Combine(System.IO.IsolatedStorage.IsolatedStorageSettings.Folder, "ScheduledActions.xml"); }
+        }
 
         public static void Add(ScheduledAction action)
         {
-            lock (_actions)
+            lock (_lock)
             {
-                if (_actions.Any(a => a.Name == action.Name))
+                var actions = All();
+                if (actions.Any(a => a.Name == action.Name))
                     throw new InvalidOperationException("A scheduled action named " + action.Name + " already exists.");
-                _actions.Add(action);
+                actions.Add(action);
+                Save(actions);
             }
         }
 
         public static ScheduledAction Find(string name)
         {
-            lock (_actions) return _actions.FirstOrDefault(a => a.Name == name);
+            lock (_lock) return All().FirstOrDefault(a => a.Name == name);
         }
 
         public static void Remove(string name)
         {
-            lock (_actions)
+            lock (_lock)
             {
-                if (_actions.RemoveAll(a => a.Name == name) == 0)
+                var actions = All();
+                if (actions.RemoveAll(a => a.Name == name) == 0)
                     throw new InvalidOperationException("No scheduled action named " + name);
+                Save(actions);
             }
         }
 
         internal static List<ScheduledAction> All()
         {
-            lock (_actions) return new List<ScheduledAction>(_actions);
+            if (!File.Exists(FilePath)) return new List<ScheduledAction>();
+            return XElement.Load(FilePath).Elements("Alarm").Select(e => (ScheduledAction)new Alarm((string)e.Attribute("Name"))
+            {
+                BeginTime = DateTime.Parse((string)e.Attribute("BeginTime"), CultureInfo.InvariantCulture),
+                RecurrenceType = (RecurrenceInterval)Enum.Parse(typeof(RecurrenceInterval), (string)e.Attribute("RecurrenceType")),
+                Content = (string)e.Attribute("Content"),
+                Sound = e.Attribute("Sound") != null ? new Uri((string)e.Attribute("Sound"), UriKind.RelativeOrAbsolute) : null
+            }).ToList();
+        }
+
+        private static void Save(List<ScheduledAction> actions)
+        {
+            var root = new XElement("ScheduledActions", actions.OfType<Alarm>().Select(a => new XElement("Alarm",
+                new XAttribute("Name", a.Name),
+                new XAttribute("BeginTime", a.BeginTime.ToString("s", CultureInfo.InvariantCulture)),
+                new XAttribute("RecurrenceType", a.RecurrenceType),
+                new XAttribute("Content", a.Content ?? string.Empty),
+                a.Sound != null ? new XAttribute("Sound", a.Sound.OriginalString) : null)));
+            Directory.CreateDirectory(System.IO.IsolatedStorage.IsolatedStorageSettings.Folder);
+            root.Save(FilePath);
         }
     }
 }
