@@ -144,14 +144,14 @@ namespace System.Device.Location
         public void Start()
         {
             lock (_started) if (!_started.Contains(this)) _started.Add(this);
-            SetStatus(GeoPositionStatus.Initializing);
+            Status = GeoPositionStatus.Initializing;
             if (PhonePosition != null) Report(PhonePosition);
         }
 
         public void Stop()
         {
             lock (_started) _started.Remove(this);
-            SetStatus(GeoPositionStatus.Disabled);
+            Status = GeoPositionStatus.Disabled;
         }
 
         internal static void Reset()
@@ -179,12 +179,6 @@ namespace System.Device.Location
             });
         }
 
-        private void SetStatus(GeoPositionStatus status)
-        {
-            if (Status == status) return;
-            Status = status;
-            if (StatusChanged != null) StatusChanged(this, new GeoPositionStatusChangedEventArgs(status));
-        }
     }
 }
 

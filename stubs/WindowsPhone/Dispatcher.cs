@@ -68,6 +68,16 @@ namespace System.Windows.Threading
             }
         }
 
+        /// <summary>Lets the timers run as if the time had passed (tests do not wait an hour).</summary>
+        internal void Advance(TimeSpan time)
+        {
+            lock (_queue)
+            {
+                foreach (var timer in _timers) timer.Due -= time;
+                Monitor.PulseAll(_queue);
+            }
+        }
+
         /// <summary>Runs queued work and due timers on the calling thread until stop is set.</summary>
         internal void Run(Func<bool> stop)
         {
