@@ -14,16 +14,6 @@ namespace NightStandClock.Tests
 {
     public class AlarmTests
     {
-        private static void AddAlarm(DateTime time, string days, string name, string snooze = null)
-        {
-            Phone.AppBar("add alarm");
-            Phone.Choose("TimePicker", time.ToString("HH:mm"));
-            if (days != null) Phone.Choose("DaysPicker", days);
-            if (snooze != null) Phone.Choose("snoozePicker", snooze);
-            Phone.Type("nameTextBox", name);
-            Phone.AppBar("save");
-        }
-
         private static string DayName(DateTime date)
         {
             return CultureInfo.CurrentCulture.DateTimeFormat.GetDayName(date.DayOfWeek);
@@ -44,9 +34,9 @@ namespace NightStandClock.Tests
                 PhoneSession.AwayFromMinuteTurn();
                 var minute = DateTime.Now.AddMinutes(1);
                 minute = minute.Date.AddHours(minute.Hour).AddMinutes(minute.Minute);
-                AddAlarm(minute, null, "nap");
-                AddAlarm(minute, DayName(minute.AddDays(1)), "tomorrow");
-                AddAlarm(minute, null, "once", "never");
+                PhoneSession.AddAlarm(minute.ToString("HH:mm"), null, "nap");
+                PhoneSession.AddAlarm(minute.ToString("HH:mm"), DayName(minute.AddDays(1)), "tomorrow");
+                PhoneSession.AddAlarm(minute.ToString("HH:mm"), null, "once", "never");
                 Phone.Back();
 
                 WaitUntil(minute.AddSeconds(6));
@@ -78,10 +68,10 @@ namespace NightStandClock.Tests
             {
                 phone.StartPastTrial();
                 Phone.Tap("infoButton");
-                AddAlarm(DateTime.Today.AddHours(7), "Monday,Tuesday,Wednesday,Thursday,Friday,Saturday,Sunday", "daily");
-                AddAlarm(DateTime.Today.AddHours(8), null, "once");
-                AddAlarm(DateTime.Today.AddHours(9), "Monday,Wednesday", "gym");
-                AddAlarm(DateTime.Today.AddHours(10), null, "off");
+                PhoneSession.AddAlarm("07:00", "Monday,Tuesday,Wednesday,Thursday,Friday,Saturday,Sunday", "daily");
+                PhoneSession.AddAlarm("08:00", null, "once");
+                PhoneSession.AddAlarm("09:00", "Monday,Wednesday", "gym");
+                PhoneSession.AddAlarm("10:00", null, "off");
                 Phone.Tap("10:00");
                 var ids = App.ViewModel.Alarms.Select(a => a.Id.ToString()).ToArray();
                 Phone.Back();
@@ -134,9 +124,9 @@ namespace NightStandClock.Tests
                 Phone.Activate();
 
                 Phone.Tap("infoButton");
-                AddAlarm(DateTime.Today.AddHours(6).AddMinutes(30), DayName(DateTime.Today.AddDays(1)), "first");
-                AddAlarm(DateTime.Today.AddHours(5).AddMinutes(15), DayName(DateTime.Today.AddDays(2)), "not tomorrow");
-                AddAlarm(DateTime.Today.AddHours(8), null, "once");
+                PhoneSession.AddAlarm("06:30", DayName(DateTime.Today.AddDays(1)), "first");
+                PhoneSession.AddAlarm("05:15", DayName(DateTime.Today.AddDays(2)), "not tomorrow");
+                PhoneSession.AddAlarm("08:00", null, "once");
                 Phone.Deactivate();
 
                 var tile = Phone.Tile();

@@ -78,6 +78,7 @@ namespace NightStandClock.Tests
                         Assert.Contains("\"" + now.DayOfWeek + "\"", screen);
                         break;
                     default:
+                        Assert.Contains("Image #ledImage image bitmap 1350x270", screen);
                         Assert.Equal(hh, phone.Shown("hoursLed"));
                         Assert.Equal(mm, phone.Shown("minutesLed"));
                         break;

@@ -47,6 +47,17 @@ namespace NightStandClock.Tests
             while (DateTime.Now.Second >= 57 || DateTime.Now.Second < 2) System.Threading.Thread.Sleep(200);
         }
 
+        /// <summary>On the settings page: adds an alarm through the edit page and saves it.</summary>
+        public static void AddAlarm(string time, string days, string name, string snooze = null)
+        {
+            Phone.AppBar("add alarm");
+            Phone.Choose("TimePicker", time);
+            if (days != null) Phone.Choose("DaysPicker", days);
+            if (snooze != null) Phone.Choose("snoozePicker", snooze);
+            if (name != null) Phone.Type("nameTextBox", name);
+            Phone.AppBar("save");
+        }
+
         public string Screen
         {
             get { return Phone.Screen(); }

@@ -11,15 +11,6 @@ namespace NightStandClock.Tests
 {
     public class SettingsTests
     {
-        private static void AddAlarm(string time, string days, string name)
-        {
-            Phone.AppBar("add alarm");
-            Phone.Choose("TimePicker", time);
-            if (days != null) Phone.Choose("DaysPicker", days);
-            if (name != null) Phone.Type("nameTextBox", name);
-            Phone.AppBar("save");
-        }
-
         [Fact]
         public void TogglesChangeTheFaceOnComingBack()
         {
@@ -94,7 +85,7 @@ namespace NightStandClock.Tests
             {
                 phone.StartPastTrial();
                 Phone.Tap("infoButton");
-                AddAlarm("05:10", "Sunday", "run");
+                PhoneSession.AddAlarm("05:10", "Sunday", "run");
                 Phone.Tap("edit");
 
                 Assert.Equal("edit", phone.Shown("PageTitle"));
@@ -116,8 +107,8 @@ namespace NightStandClock.Tests
             {
                 phone.StartPastTrial();
                 Phone.Tap("infoButton");
-                AddAlarm("07:00", "Saturday", null);
-                AddAlarm("08:00", "Sunday", "late");
+                PhoneSession.AddAlarm("07:00", "Saturday", null);
+                PhoneSession.AddAlarm("08:00", "Sunday", "late");
                 Phone.Tap("08:00");
                 Phone.Back();
                 Phone.Back();

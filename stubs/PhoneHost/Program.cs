@@ -54,7 +54,7 @@ namespace PhoneHost
             {
                 Thread.Sleep(20);
             }
-            if (task.IsFaulted) Console.WriteLine("! " + task.Exception.GetBaseException());
+            if (task.IsFaulted) Console.WriteLine("! " + task.Exception.GetBaseException().Message);
         }
 
         private static void Command(string line)

@@ -88,9 +88,7 @@ namespace Telerik.Windows.Controls
             if (settings.Contains(SkipKey) || RecurrencePerUsageCount <= 0 || count == 0 || count % RecurrencePerUsageCount != 0) return;
             settings[LastDisplayKey] = DateTime.Now;
             settings.Save();
-            var content = (string)MessageBoxInfo.Content;
-            if (AllowUsersToSkipFurtherReminders) content += Environment.NewLine + "(Cancel twice: no more reminders)";
-            if (MessageBox.Show(content, (string)MessageBoxInfo.Title, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+            if (MessageBox.Show((string)MessageBoxInfo.Content, (string)MessageBoxInfo.Title, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
             {
                 new MarketplaceReviewTask().Show();
             }

@@ -231,6 +231,11 @@ namespace System.Windows.Media.Imaging
         public void Invalidate()
         {
         }
+
+        public override string ToString()
+        {
+            return string.Format("bitmap {0}x{1}", PixelWidth, PixelHeight);
+        }
     }
 }
 
