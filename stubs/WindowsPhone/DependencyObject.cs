@@ -41,7 +41,6 @@ namespace System.Windows
 
     public class DependencyProperty
     {
-        public static readonly object UnsetValue = new object();
         private static readonly List<DependencyProperty> _registered = new List<DependencyProperty>();
         private readonly object _defaultValue;
 
@@ -107,11 +106,6 @@ namespace System.Windows
             Path = path;
         }
 
-        public PropertyPath(object parameter)
-        {
-            Path = parameter as string;
-        }
-
         public string Path { get; private set; }
     }
 
@@ -126,11 +120,6 @@ namespace System.Windows
         public Dispatcher Dispatcher
         {
             get { return Dispatcher.Current; }
-        }
-
-        public bool CheckAccess()
-        {
-            return Dispatcher.CheckAccess();
         }
 
         public object GetValue(DependencyProperty dp)
@@ -148,12 +137,6 @@ namespace System.Windows
         internal bool HasLocalValue(DependencyProperty dp)
         {
             return _values.ContainsKey(dp);
-        }
-
-        public object ReadLocalValue(DependencyProperty dp)
-        {
-            object value;
-            return _values.TryGetValue(dp, out value) ? value : DependencyProperty.UnsetValue;
         }
 
         public void SetValue(DependencyProperty dp, object value)

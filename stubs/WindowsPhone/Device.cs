@@ -20,7 +20,6 @@ namespace System.Windows.Input
 {
     public class GestureEventArgs : RoutedEventArgs
     {
-        public bool Handled { get; set; }
     }
 
     public enum TouchAction
@@ -105,11 +104,9 @@ namespace System.Device.Location
     {
         public GeoPosition(DateTimeOffset timestamp, T position)
         {
-            Timestamp = timestamp;
             Location = position;
         }
 
-        public DateTimeOffset Timestamp { get; private set; }
         public T Location { get; private set; }
     }
 
@@ -201,7 +198,7 @@ namespace Microsoft.Devices.Sensors
     }
 
     /// <summary>Readings come from the phone's user (a shake), on the sensor's own thread.</summary>
-    public class Accelerometer : IDisposable
+    public class Accelerometer
     {
         private static readonly List<Accelerometer> _started = new List<Accelerometer>();
 
@@ -215,11 +212,6 @@ namespace Microsoft.Devices.Sensors
         public void Stop()
         {
             lock (_started) _started.Remove(this);
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         internal static void Reset()
@@ -269,44 +261,22 @@ namespace Microsoft.Xna.Framework.Audio
     /// <summary>A WAV sound; the phone tells its user what plays.</summary>
     public class SoundEffect
     {
-        private SoundEffect(string name, TimeSpan duration)
+        private SoundEffect(string name)
         {
             Name = name;
-            Duration = duration;
         }
 
-        public string Name { get; private set; }
-        public TimeSpan Duration { get; private set; }
+        internal string Name { get; private set; }
 
         public static SoundEffect FromStream(Stream stream)
         {
-            var reader = new BinaryReader(stream);
-            if (new string(reader.ReadChars(4)) != "RIFF") throw new ArgumentException("Not a WAV stream.");
-            reader.ReadInt32();
-            if (new string(reader.ReadChars(4)) != "WAVE") throw new ArgumentException("Not a WAV stream.");
-            int byteRate = 0, dataLength = 0;
-            while (stream.Position + 8 <= stream.Length)
+            var header = new BinaryReader(stream).ReadBytes(12);
+            if (header.Length < 12 || Encoding.ASCII.GetString(header, 0, 4) != "RIFF" || Encoding.ASCII.GetString(header, 8, 4) != "WAVE")
             {
-                var chunk = new string(reader.ReadChars(4));
-                var length = reader.ReadInt32();
-                if (chunk == "fmt ")
-                {
-                    var format = reader.ReadBytes(length);
-                    byteRate = BitConverter.ToInt32(format, 8);
-                }
-                else if (chunk == "data")
-                {
-                    dataLength = length;
-                    break;
-                }
-                else
-                {
-                    reader.ReadBytes(length);
-                }
+                throw new ArgumentException("Not a WAV stream.");
             }
             var file = stream as FileStream;
-            var name = file != null ? Path.GetFileName(file.Name) : "sound";
-            return new SoundEffect(name, byteRate > 0 ? TimeSpan.FromSeconds((double)dataLength / byteRate) : TimeSpan.Zero);
+            return new SoundEffect(file != null ? Path.GetFileName(file.Name) : "sound");
         }
 
         public SoundEffectInstance CreateInstance()
@@ -315,7 +285,7 @@ namespace Microsoft.Xna.Framework.Audio
         }
     }
 
-    public class SoundEffectInstance : IDisposable
+    public class SoundEffectInstance
     {
         private readonly SoundEffect _effect;
 
@@ -341,11 +311,6 @@ namespace Microsoft.Xna.Framework.Audio
             State = SoundState.Stopped;
             WindowsPhone.Phone.Tell("sound stops " + _effect.Name);
         }
-
-        public void Dispose()
-        {
-            Stop();
-        }
     }
 }
 
@@ -355,7 +320,7 @@ namespace System.IO.IsolatedStorage
     /// The app's settings, kept in a file of the phone's storage folder (PHONE_STORAGE, by default
     /// IsolatedStore beside the host program) with DataContractSerializer.
     /// </summary>
-    public sealed class IsolatedStorageSettings : IEnumerable<KeyValuePair<string, object>>
+    public sealed class IsolatedStorageSettings
     {
         private static IsolatedStorageSettings _applicationSettings;
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
@@ -401,16 +366,6 @@ namespace System.IO.IsolatedStorage
             set { _values[key] = value; }
         }
 
-        public int Count
-        {
-            get { return _values.Count; }
-        }
-
-        public void Add(string key, object value)
-        {
-            _values.Add(key, value);
-        }
-
         public bool Contains(string key)
         {
             return _values.ContainsKey(key);
@@ -419,11 +374,6 @@ namespace System.IO.IsolatedStorage
         public bool Remove(string key)
         {
             return _values.Remove(key);
-        }
-
-        public void Clear()
-        {
-            _values.Clear();
         }
 
         public bool TryGetValue<T>(string key, out T value)
@@ -468,16 +418,6 @@ namespace System.IO.IsolatedStorage
                     _values[(string)setting.Attribute("Key")] = new DataContractSerializer(type).ReadObject(reader);
                 }
             }
-        }
-
-        public IEnumerator<KeyValuePair<string, object>> GetEnumerator()
-        {
-            return _values.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 }

@@ -36,11 +36,6 @@ namespace System.Windows.Threading
             }
         }
 
-        public void BeginInvoke(Delegate d, params object[] args)
-        {
-            BeginInvoke(() => d.DynamicInvoke(args));
-        }
-
         internal void AddTimer(DispatcherTimer timer)
         {
             lock (_queue)

@@ -92,25 +92,11 @@ namespace System.Windows.Media
     public class RotateTransform : Transform
     {
         public static readonly DependencyProperty AngleProperty = DependencyProperty.Register("Angle", typeof(double), typeof(RotateTransform), null);
-        public static readonly DependencyProperty CenterXProperty = DependencyProperty.Register("CenterX", typeof(double), typeof(RotateTransform), null);
-        public static readonly DependencyProperty CenterYProperty = DependencyProperty.Register("CenterY", typeof(double), typeof(RotateTransform), null);
 
         public double Angle
         {
             get { return (double)GetValue(AngleProperty); }
             set { SetValue(AngleProperty, value); }
-        }
-
-        public double CenterX
-        {
-            get { return (double)GetValue(CenterXProperty); }
-            set { SetValue(CenterXProperty, value); }
-        }
-
-        public double CenterY
-        {
-            get { return (double)GetValue(CenterYProperty); }
-            set { SetValue(CenterYProperty, value); }
         }
     }
 
@@ -173,16 +159,6 @@ namespace System.Windows.Media
         }
 
         internal string Data { get; private set; }
-    }
-
-    public class FontFamily
-    {
-        public FontFamily(string familyName)
-        {
-            Source = familyName;
-        }
-
-        public string Source { get; private set; }
     }
 
     public abstract class ImageSource : DependencyObject
@@ -265,7 +241,6 @@ namespace System.Windows.Media.Animation
 
     public class DoubleAnimation : Timeline
     {
-        public double? From { get; set; }
         public double? To { get; set; }
 
         internal override void Apply()
@@ -299,10 +274,6 @@ namespace System.Windows.Media.Animation
         public void Begin()
         {
             foreach (var child in Children) child.Apply();
-        }
-
-        public void Stop()
-        {
         }
     }
 

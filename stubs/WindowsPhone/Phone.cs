@@ -427,7 +427,6 @@ namespace WindowsPhone
         {
             Invoke(() =>
             {
-                if (Page != null && Page.BackKeyPress()) return;
                 if (Frame.CanGoBack)
                 {
                     Frame.GoBack();

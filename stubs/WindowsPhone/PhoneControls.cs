@@ -74,11 +74,6 @@ namespace System.Windows.Navigation
             _frame = frame;
         }
 
-        public bool CanGoBack
-        {
-            get { return _frame.CanGoBack; }
-        }
-
         public bool Navigate(Uri source)
         {
             _frame.Dispatcher.BeginInvoke(() => _frame.Navigate(source));
@@ -165,10 +160,6 @@ namespace Microsoft.Phone.Controls
         {
         }
 
-        protected virtual void OnBackKeyPress(CancelEventArgs e)
-        {
-        }
-
         /// <summary>The phone turns; the page follows if it supports the new orientation.</summary>
         internal void Turn(PageOrientation orientation)
         {
@@ -178,13 +169,6 @@ namespace Microsoft.Phone.Controls
             if (!supported || Orientation == orientation) return;
             Orientation = orientation;
             OnOrientationChanged(new OrientationChangedEventArgs(orientation));
-        }
-
-        internal bool BackKeyPress()
-        {
-            var args = new CancelEventArgs();
-            OnBackKeyPress(args);
-            return args.Cancel;
         }
     }
 
@@ -381,17 +365,15 @@ namespace Microsoft.Phone.Shell
     {
         public ApplicationBarIconButton()
         {
-            IsEnabled = true;
         }
 
-        public ApplicationBarIconButton(Uri iconUri) : this()
+        public ApplicationBarIconButton(Uri iconUri)
         {
             IconUri = iconUri;
         }
 
         public Uri IconUri { get; set; }
         public string Text { get; set; }
-        public bool IsEnabled { get; set; }
 
         public event EventHandler Click;
 

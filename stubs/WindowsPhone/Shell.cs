@@ -85,13 +85,10 @@ namespace Microsoft.Phone.Shell
 
     public abstract class ShellTileData
     {
-        public string Title { get; set; }
     }
 
     public class StandardTileData : ShellTileData
     {
-        public Uri BackgroundImage { get; set; }
-        public int? Count { get; set; }
         public string BackTitle { get; set; }
         public Uri BackBackgroundImage { get; set; }
         public string BackContent { get; set; }
@@ -130,7 +127,6 @@ namespace Microsoft.Phone.Tasks
     {
         public string To { get; set; }
         public string Subject { get; set; }
-        public string Body { get; set; }
 
         public void Show()
         {
@@ -168,11 +164,9 @@ namespace Microsoft.Phone.Tasks
 
     public class MarketplaceDetailTask
     {
-        public string ContentIdentifier { get; set; }
-
         public void Show()
         {
-            WindowsPhone.Phone.ShowTask("store page of " + (ContentIdentifier ?? "this app"));
+            WindowsPhone.Phone.ShowTask("store page of this app");
         }
     }
 }

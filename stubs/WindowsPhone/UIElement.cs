@@ -27,11 +27,6 @@ namespace System.Windows
         Top, Center, Bottom, Stretch
     }
 
-    public enum TextAlignment
-    {
-        Center, Left, Right, Justify
-    }
-
     public enum TextWrapping
     {
         Wrap, NoWrap
@@ -78,7 +73,6 @@ namespace System.Windows
         public static readonly DependencyProperty OpacityProperty = DependencyProperty.Register("Opacity", typeof(double), typeof(UIElement), new PropertyMetadata(1.0));
         public static readonly DependencyProperty IsHitTestVisibleProperty = DependencyProperty.Register("IsHitTestVisible", typeof(bool), typeof(UIElement), new PropertyMetadata(true));
         public static readonly DependencyProperty RenderTransformProperty = DependencyProperty.Register("RenderTransform", typeof(Transform), typeof(UIElement), null);
-        public static readonly DependencyProperty RenderTransformOriginProperty = DependencyProperty.Register("RenderTransformOrigin", typeof(Point), typeof(UIElement), null);
 
         public Visibility Visibility
         {
@@ -104,12 +98,6 @@ namespace System.Windows
             set { SetValue(RenderTransformProperty, value); }
         }
 
-        public Point RenderTransformOrigin
-        {
-            get { return (Point)GetValue(RenderTransformOriginProperty); }
-            set { SetValue(RenderTransformOriginProperty, value); }
-        }
-
         public event EventHandler<GestureEventArgs> Tap;
         public event EventHandler<GestureEventArgs> DoubleTap;
 
@@ -132,7 +120,6 @@ namespace System.Windows
         public static readonly DependencyProperty HorizontalAlignmentProperty = DependencyProperty.Register("HorizontalAlignment", typeof(HorizontalAlignment), typeof(FrameworkElement), new PropertyMetadata(HorizontalAlignment.Stretch));
         public static readonly DependencyProperty VerticalAlignmentProperty = DependencyProperty.Register("VerticalAlignment", typeof(VerticalAlignment), typeof(FrameworkElement), new PropertyMetadata(VerticalAlignment.Stretch));
         public static readonly DependencyProperty StyleProperty = DependencyProperty.Register("Style", typeof(Style), typeof(FrameworkElement), null);
-        public static readonly DependencyProperty TagProperty = DependencyProperty.Register("Tag", typeof(object), typeof(FrameworkElement), null);
 
         private ResourceDictionary _resources;
         private bool _isLoaded;
@@ -184,12 +171,6 @@ namespace System.Windows
         {
             get { return (Style)GetValue(StyleProperty); }
             set { SetValue(StyleProperty, value); }
-        }
-
-        public object Tag
-        {
-            get { return GetValue(TagProperty); }
-            set { SetValue(TagProperty, value); }
         }
 
         public ResourceDictionary Resources
@@ -340,16 +321,9 @@ namespace System.Windows
         }
     }
 
+    /// <summary>Styles are kept, not applied.</summary>
     public class Style
     {
-        public Style() { }
-
-        public Style(Type targetType)
-        {
-            TargetType = targetType;
-        }
-
-        public Type TargetType { get; set; }
     }
 
     public class ResourceDictionary : Dictionary<object, object>

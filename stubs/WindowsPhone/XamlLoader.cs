@@ -351,7 +351,6 @@ namespace System.Windows
             if (underlying == typeof(Uri)) return new Uri(text, UriKind.RelativeOrAbsolute);
             if (underlying == typeof(ImageSource)) return new BitmapImage(new Uri(text, UriKind.RelativeOrAbsolute));
             if (underlying == typeof(Geometry)) return new Geometry(text);
-            if (underlying == typeof(FontFamily)) return new FontFamily(text);
             if (underlying == typeof(TimeSpan)) return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
             if (underlying == typeof(Media.Animation.Duration)) return new Media.Animation.Duration(TimeSpan.Parse(text, CultureInfo.InvariantCulture));
             if (underlying == typeof(Thickness) || underlying == typeof(Point))
