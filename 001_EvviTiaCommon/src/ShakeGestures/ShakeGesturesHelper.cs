@@ -9,19 +9,8 @@ using Microsoft.Devices.Sensors;
 
 namespace EvviTia.ShakeGestures
 {
-    public enum ShakeType
-    {
-        X, Y
-    }
-
     public class ShakeGestureEventArgs : EventArgs
     {
-        public ShakeGestureEventArgs(ShakeType shakeType)
-        {
-            ShakeType = shakeType;
-        }
-
-        public ShakeType ShakeType { get; private set; }
     }
 
     public class ShakeGesturesHelper
@@ -34,7 +23,7 @@ namespace EvviTia.ShakeGestures
         private bool _active;
         private int _moves;
         private int _lastDirection;
-        private ShakeType _lastAxis;
+        private bool _lastAxisIsX;
         private DateTimeOffset _firstMove;
 
         private ShakeGesturesHelper()
@@ -67,12 +56,12 @@ namespace EvviTia.ShakeGestures
 
         private void AccelerometerReadingChanged(object sender, AccelerometerReadingEventArgs e)
         {
-            var axis = Math.Abs(e.X) >= Math.Abs(e.Y) ? ShakeType.X : ShakeType.Y;
-            var value = axis == ShakeType.X ? e.X : e.Y;
+            var axisIsX = Math.Abs(e.X) >= Math.Abs(e.Y);
+            var value = axisIsX ? e.X : e.Y;
             if (Math.Abs(value) < ShakeThreshold) return;
 
             var direction = Math.Sign(value);
-            if (_moves > 0 && (axis != _lastAxis || e.Timestamp - _firstMove > ShakeWindow))
+            if (_moves > 0 && (axisIsX != _lastAxisIsX || e.Timestamp - _firstMove > ShakeWindow))
             {
                 _moves = 0;
             }
@@ -80,14 +69,14 @@ namespace EvviTia.ShakeGestures
 
             if (_moves == 0) _firstMove = e.Timestamp;
             _moves++;
-            _lastAxis = axis;
+            _lastAxisIsX = axisIsX;
             _lastDirection = direction;
 
             if (_moves >= MinimumRequiredMovesForShake)
             {
                 _moves = 0;
                 var handler = ShakeGesture;
-                if (handler != null) handler(this, new ShakeGestureEventArgs(axis));
+                if (handler != null) handler(this, new ShakeGestureEventArgs());
             }
         }
     }
