@@ -171,7 +171,8 @@ namespace NightStandClock.Tests
                     App.ViewModel.ShowDate = false;
                 });
                 Phone.Wait(1.1);
-                Assert.Equal(App.ViewModel.ThemeViewModel.Seconds, phone.Shown("secondsLed"));
+                var shown = Phone.Invoke(() => new[] { App.ViewModel.ThemeViewModel.Seconds, phone.Shown("secondsLed") });
+                Assert.Equal(shown[0], shown[1]);
                 Assert.DoesNotContain("#date", phone.Screen);
             }
         }

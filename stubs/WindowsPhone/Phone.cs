@@ -140,6 +140,11 @@ namespace WindowsPhone
         /// <summary>Runs the action on the UI thread and waits for it.</summary>
         public static void Invoke(Action action)
         {
+            if (Thread.CurrentThread == _thread)
+            {
+                action();
+                return;
+            }
             Post(action).GetAwaiter().GetResult();
         }
 
