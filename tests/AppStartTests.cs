@@ -21,8 +21,7 @@ namespace NightStandClock.Tests
                 Assert.Contains("\"BUY\"", phone.Screen);
 
                 Phone.Tap("CONTINUE TRIAL");
-                PhoneSession.AwayFromMinuteTurn();
-                Phone.Wait(1.2);
+                PhoneSession.FaceTicked();
                 var now = DateTime.Now;
                 var hours = phone.Shown("hoursLed");
                 var minutes = phone.Shown("minutesLed");
@@ -47,8 +46,7 @@ namespace NightStandClock.Tests
 
                 phone.Start();
                 Phone.Tap("CONTINUE TRIAL");
-                PhoneSession.AwayFromMinuteTurn();
-                Phone.Wait(1.2);
+                PhoneSession.FaceTicked();
                 Assert.Equal(DateTime.Now.ToString("HH"), phone.Shown("hoursLed"));
                 Assert.True(Phone.Invoke(() => App.ViewModel.Use24HoursMode));
             }

@@ -39,8 +39,7 @@ namespace NightStandClock.Tests
             {
                 phone.StartPastTrial();
                 ShowFace(theme, landscape);
-                PhoneSession.AwayFromMinuteTurn();
-                Phone.Wait(1.2);
+                PhoneSession.FaceTicked();
                 var now = DateTime.Now;
                 var screen = phone.Screen;
                 var hh = now.ToString("hh");

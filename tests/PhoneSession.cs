@@ -47,6 +47,13 @@ namespace NightStandClock.Tests
             while (DateTime.Now.Second >= 57 || DateTime.Now.Second < 2) System.Threading.Thread.Sleep(200);
         }
 
+        /// <summary>Away from a minute's turn, lets the face tick once, so it shows the clock's minute.</summary>
+        public static void FaceTicked()
+        {
+            AwayFromMinuteTurn();
+            Phone.Wait(1.2);
+        }
+
         /// <summary>On the settings page: adds an alarm through the edit page and saves it.</summary>
         public static void AddAlarm(string time, string days, string name, string snooze = null)
         {

@@ -25,8 +25,7 @@ namespace NightStandClock.Tests
                 Phone.Tap("show day of week");
                 Phone.Back();
 
-                PhoneSession.AwayFromMinuteTurn();
-                Phone.Wait(1.1);
+                PhoneSession.FaceTicked();
                 Assert.Equal(DateTime.Now.ToString("HH"), phone.Shown("hoursLed"));
                 Assert.Contains("#secondsLed", phone.Screen);
                 Assert.DoesNotContain("#date", phone.Screen);

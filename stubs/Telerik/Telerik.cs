@@ -202,11 +202,13 @@ namespace Telerik.Windows.Controls
         public void Choose(string value)
         {
             var items = ItemsSource.Cast<object>().ToList();
+            var shown = items.Select(Display).ToList();
             var chosen = value.Split(',').Select(v => v.Trim()).Where(v => v.Length > 0)
-                .Select(v => items.FirstOrDefault(i => string.Equals(Display(i), v, StringComparison.OrdinalIgnoreCase))).ToList();
+                .Select(v => shown.FindIndex(s => string.Equals(s, v, StringComparison.OrdinalIgnoreCase)))
+                .Select(i => i < 0 ? null : items[i]).ToList();
             if (chosen.Count == 0 || chosen.Contains(null) || (SelectionMode == SelectionMode.Single && chosen.Count > 1))
             {
-                throw new PhoneInputException(Name + " offers " + string.Join(", ", items.Select(Display)));
+                throw new PhoneInputException(Name + " offers " + string.Join(", ", shown));
             }
             RaiseStateChanged();
             if (SelectionMode == SelectionMode.Multiple)

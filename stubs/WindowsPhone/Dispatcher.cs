@@ -15,16 +15,10 @@ namespace System.Windows.Threading
         private static readonly Dispatcher _current = new Dispatcher();
         private readonly Queue<Action> _queue = new Queue<Action>();
         private readonly List<DispatcherTimer> _timers = new List<DispatcherTimer>();
-        private Thread _thread;
 
         internal static Dispatcher Current
         {
             get { return _current; }
-        }
-
-        public bool CheckAccess()
-        {
-            return _thread == null || _thread == Thread.CurrentThread;
         }
 
         public void BeginInvoke(Action a)
@@ -76,7 +70,6 @@ namespace System.Windows.Threading
         /// <summary>Runs queued work and due timers on the calling thread until stop is set.</summary>
         internal void Run(Func<bool> stop)
         {
-            _thread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(this));
             while (!stop())
             {
@@ -126,8 +119,7 @@ namespace System.Windows.Threading
 
         public override void Send(SendOrPostCallback d, object state)
         {
-            if (_dispatcher.CheckAccess()) d(state);
-            else Phone.Invoke(() => d(state));
+            Phone.Invoke(() => d(state));
         }
 
         public override SynchronizationContext CreateCopy()

@@ -480,7 +480,6 @@ namespace WindowsPhone
                 if (tile.Front != null) Describe(tile.Front, 1, text);
                 text.AppendLine("tile back:");
                 if (tile.Back != null) Describe(tile.Back, 1, text);
-                else if (!string.IsNullOrEmpty(tile.BackContent)) text.AppendLine("  \"" + tile.BackContent + "\"");
                 return text.ToString();
             });
         }

@@ -108,7 +108,6 @@ namespace Microsoft.Phone.Shell
 
         internal UIElement Front { get; set; }
         internal UIElement Back { get; set; }
-        internal string BackContent { get; set; }
 
         public void Update(ShellTileData data)
         {
@@ -116,7 +115,6 @@ namespace Microsoft.Phone.Shell
             if (standard == null) return;
             // A back image that is not in the package shows nothing, so the back is blank.
             if (standard.BackBackgroundImage != null) Back = null;
-            if (standard.BackContent != null) BackContent = standard.BackContent;
         }
     }
 }
