@@ -53,6 +53,7 @@ namespace NightStandClock.Tests
 
                 Phone.Rotate(true);
                 Assert.Throws<PhoneInputException>(() => Phone.Tap("CONTINUE TRIAL"));
+                Assert.Throws<PhoneInputException>(() => Phone.Tap("infoButton"));
                 Assert.Contains("#trialGrid", phone.Screen);
                 Assert.Contains("MainPage (PortraitUp)", phone.Screen);
             }

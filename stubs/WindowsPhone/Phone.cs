@@ -260,7 +260,17 @@ namespace WindowsPhone
             if (pivot != null) return pivot.SelectedItem != null ? new UIElement[] { pivot.SelectedItem } : new UIElement[0];
             var framework = element as FrameworkElement;
             if (framework == null) return new UIElement[0];
-            return framework.ChildElements().Where(c => c.Visibility == Visibility.Visible).ToList();
+            var shown = framework.ChildElements().Where(c => c.Visibility == Visibility.Visible).ToList();
+            var cover = shown.FindLastIndex(Covers);
+            return cover < 0 ? shown : shown.GetRange(cover, shown.Count - cover);
+        }
+
+        /// <summary>A panel that takes touches, has a background and fills its parent hides the siblings before it.</summary>
+        private static bool Covers(UIElement element)
+        {
+            var panel = element as Panel;
+            return panel != null && panel.IsHitTestVisible && panel.Background != null && double.IsNaN(panel.Width) && double.IsNaN(panel.Height)
+                && panel.HorizontalAlignment == HorizontalAlignment.Stretch && panel.VerticalAlignment == VerticalAlignment.Stretch;
         }
 
         /// <summary>What the user sees of one element: its name, text, value; null for plain containers.</summary>
