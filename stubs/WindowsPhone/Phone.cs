@@ -89,7 +89,7 @@ namespace WindowsPhone
         /// <summary>Starts the app as the phone does and waits until its first page is shown.</summary>
         public static void Start(Func<Application> createApp)
         {
-            if (_running) Stop();
+            Stop();
             lock (_record) _record.Clear();
             IsolatedStorageSettings.Reload();
             Dispatcher.Current.Clear();
