@@ -144,12 +144,12 @@ namespace NightStandClock.Tests
             using (var phone = new PhoneSession())
             {
                 phone.StartPastTrial();
-                for (var i = 0; i < 7; i++) Microsoft.Devices.Sensors.Accelerometer.Feed(i % 2 == 0 ? 1.8 : -1.8, 0, -1);
-                for (var i = 0; i < 8; i++) Microsoft.Devices.Sensors.Accelerometer.Feed(0.5 * (i % 2 == 0 ? 1 : -1), 0, -1);
+                for (var i = 0; i < 7; i++) Microsoft.Devices.Sensors.Accelerometer.Feed(i % 2 == 0 ? 1.8 : -1.8, 0);
+                for (var i = 0; i < 8; i++) Microsoft.Devices.Sensors.Accelerometer.Feed(0.5 * (i % 2 == 0 ? 1 : -1), 0);
                 Phone.Settle();
                 Assert.DoesNotContain("flashlightGrid", phone.Screen);
 
-                for (var i = 0; i < 8; i++) Microsoft.Devices.Sensors.Accelerometer.Feed(1.8, 0, -1);
+                for (var i = 0; i < 8; i++) Microsoft.Devices.Sensors.Accelerometer.Feed(1.8, 0);
                 Phone.Settle();
                 Assert.DoesNotContain("flashlightGrid", phone.Screen);
             }

@@ -190,9 +190,7 @@ namespace Telerik.Windows.Controls
             {
                 if (SelectionMode == SelectionMode.Multiple)
                 {
-                    return SummaryForSelectedItemsDelegate != null
-                        ? Convert.ToString(SummaryForSelectedItemsDelegate(SelectedItems), CultureInfo.CurrentCulture)
-                        : string.Join(", ", SelectedItems.Cast<object>().Select(Display));
+                    return Convert.ToString(SummaryForSelectedItemsDelegate(SelectedItems), CultureInfo.CurrentCulture);
                 }
                 return SelectedItem != null ? Display(SelectedItem) : string.Empty;
             }
@@ -234,15 +232,8 @@ namespace Telerik.Windows.Controls
             if (ItemTemplate == null) return Convert.ToString(item, CultureInfo.CurrentCulture);
             var content = (FrameworkElement)ItemTemplate.LoadContent();
             content.DataContext = item;
-            var text = FirstText(content);
+            var text = content as TextBlock;
             return text != null ? text.Text : Convert.ToString(item, CultureInfo.CurrentCulture);
-        }
-
-        private static TextBlock FirstText(UIElement element)
-        {
-            if (element is TextBlock) return (TextBlock)element;
-            var framework = element as FrameworkElement;
-            return framework == null ? null : framework.ChildElements().Select(FirstText).FirstOrDefault(t => t != null);
         }
     }
 

@@ -25,14 +25,6 @@ namespace System.Windows
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled)
-        {
-            ExceptionObject = ex;
-            Handled = handled;
-        }
-
-        public Exception ExceptionObject { get; set; }
-        public bool Handled { get; set; }
     }
 
     public class Application
@@ -65,12 +57,10 @@ namespace System.Windows
 
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
 
-        /// <summary>Tells the app of an exception that escaped; returns whether it was handled.</summary>
-        internal bool RaiseUnhandledException(Exception ex)
+        /// <summary>Tells the app of an exception that escaped.</summary>
+        internal void RaiseUnhandledException()
         {
-            var args = new ApplicationUnhandledExceptionEventArgs(ex, false);
-            if (UnhandledException != null) UnhandledException(this, args);
-            return args.Handled;
+            if (UnhandledException != null) UnhandledException(this, new ApplicationUnhandledExceptionEventArgs());
         }
 
         public static void LoadComponent(object component, Uri resourceLocator)
@@ -94,7 +84,7 @@ namespace System.Windows
             var assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == assemblyName)
                 ?? Assembly.Load(assemblyName);
             var stream = assembly.GetManifestResourceStream(path);
-            return stream == null ? null : new StreamResourceInfo(stream, null);
+            return stream == null ? null : new StreamResourceInfo(stream);
         }
     }
 
@@ -105,7 +95,7 @@ namespace System.Windows
 
     public enum MessageBoxResult
     {
-        None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7
+        None = 0, OK = 1, Cancel = 2
     }
 
     public static class MessageBox
@@ -127,13 +117,11 @@ namespace System.Windows.Resources
 {
     public class StreamResourceInfo
     {
-        public StreamResourceInfo(Stream stream, string contentType)
+        public StreamResourceInfo(Stream stream)
         {
             Stream = stream;
-            ContentType = contentType;
         }
 
         public Stream Stream { get; private set; }
-        public string ContentType { get; private set; }
     }
 }

@@ -1,11 +1,9 @@
 /*
- * Stand-in for Silverlight's data binding (System.Windows.Data): Path (dotted, with [n] indexers),
- * Mode, Converter, ConverterParameter and Source, following property and collection changes.
+ * Stand-in for Silverlight's data binding (System.Windows.Data): Path (dotted, with [n] indexers
+ * on strings), Mode, Converter, ConverterParameter and Source, following property changes.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
@@ -20,18 +18,11 @@ namespace System.Windows.Data
 
     public enum BindingMode
     {
-        OneWay, OneTime, TwoWay
+        OneWay, TwoWay
     }
 
     public class Binding
     {
-        public Binding() { }
-
-        public Binding(string path)
-        {
-            Path = new PropertyPath(path);
-        }
-
         public PropertyPath Path { get; set; }
         public BindingMode Mode { get; set; }
         public IValueConverter Converter { get; set; }
@@ -64,16 +55,7 @@ namespace System.Windows.Data
 
         private object Source
         {
-            get
-            {
-                if (ParentBinding.Source != null) return ParentBinding.Source;
-                var element = _target as FrameworkElement;
-                if (element != null && _property == FrameworkElement.DataContextProperty)
-                {
-                    return element.Parent != null ? element.Parent.InheritedDataContext : null;
-                }
-                return _target.InheritedDataContext;
-            }
+            get { return ParentBinding.Source ?? _target.InheritedDataContext; }
         }
 
         /// <summary>Reads the source again and sets the target from it.</summary>
@@ -125,10 +107,6 @@ namespace System.Windows.Data
             if (_leafObject == null || _leafSegment == null || _leafSegment.StartsWith("[")) return;
             var property = _leafObject.GetType().GetProperty(_leafSegment);
             if (property == null || !property.CanWrite) return;
-            if (ParentBinding.Converter != null)
-            {
-                value = ParentBinding.Converter.ConvertBack(value, property.PropertyType, ParentBinding.ConverterParameter, CultureInfo.CurrentCulture);
-            }
             property.SetValue(_leafObject, XamlValues.Coerce(value, property.PropertyType), null);
         }
 
@@ -158,17 +136,8 @@ namespace System.Windows.Data
             {
                 var index = int.Parse(segment.Trim('[', ']'), CultureInfo.InvariantCulture);
                 var text = value as string;
-                var list = value as IList;
-                if (text != null) value = index < text.Length ? (object)text[index] : null;
-                else if (list != null) value = index < list.Count ? list[index] : null;
-                else return false;
-                return true;
-            }
-            var dependencyObject = value as DependencyObject;
-            var dp = dependencyObject != null ? DependencyProperty.Find(value.GetType(), segment) : null;
-            if (dp != null)
-            {
-                value = dependencyObject.GetValue(dp);
+                if (text == null) return false;
+                value = index < text.Length ? (object)text[index] : null;
                 return true;
             }
             var property = value.GetType().GetProperty(segment, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy);
@@ -188,13 +157,6 @@ namespace System.Windows.Data
                 };
                 notify.PropertyChanged += handler;
                 _detach.Add(() => notify.PropertyChanged -= handler);
-            }
-            var collection = value as INotifyCollectionChanged;
-            if (collection != null && segment.StartsWith("["))
-            {
-                NotifyCollectionChangedEventHandler handler = (s, e) => Refresh();
-                collection.CollectionChanged += handler;
-                _detach.Add(() => collection.CollectionChanged -= handler);
             }
         }
     }

@@ -40,19 +40,6 @@ namespace System.Windows.Controls
             base.RemoveItem(index);
             _owner.DetachChild(item);
         }
-
-        protected override void ClearItems()
-        {
-            var items = new List<UIElement>(this);
-            base.ClearItems();
-            foreach (var item in items) _owner.DetachChild(item);
-        }
-
-        protected override void SetItem(int index, UIElement item)
-        {
-            RemoveItem(index);
-            InsertItem(index, item);
-        }
     }
 
     [ContentProperty("Children")]
@@ -101,18 +88,11 @@ namespace System.Windows.Controls
     public class Control : FrameworkElement
     {
         public static readonly DependencyProperty FontSizeProperty = DependencyProperty.Register("FontSize", typeof(double), typeof(Control), new PropertyMetadata(20.0));
-        public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.Register("IsEnabled", typeof(bool), typeof(Control), new PropertyMetadata(true));
 
         public double FontSize
         {
             get { return (double)GetValue(FontSizeProperty); }
             set { SetValue(FontSizeProperty, value); }
-        }
-
-        public bool IsEnabled
-        {
-            get { return (bool)GetValue(IsEnabledProperty); }
-            set { SetValue(IsEnabledProperty, value); }
         }
 
         protected object DefaultStyleKey { get; set; }
@@ -210,7 +190,7 @@ namespace System.Windows.Controls
         }
     }
 
-    /// <summary>Shows one element per item of ItemsSource, from ItemTemplate or the item's text.</summary>
+    /// <summary>Shows one element per item of ItemsSource, from ItemTemplate.</summary>
     public class ItemsControl : Control
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(ItemsControl), new PropertyMetadata(null, OnItemsSourceChanged));
@@ -250,9 +230,7 @@ namespace System.Windows.Controls
             if (ItemsSource == null) return;
             foreach (var item in ItemsSource)
             {
-                FrameworkElement container = ItemTemplate != null
-                    ? (FrameworkElement)ItemTemplate.LoadContent()
-                    : new TextBlock { Text = Convert.ToString(item) };
+                var container = (FrameworkElement)ItemTemplate.LoadContent();
                 container.DataContext = item;
                 _containers.Add(container);
                 AttachChild(container);
@@ -275,7 +253,7 @@ namespace System.Windows.Controls.Primitives
         internal override bool OnUserTap(bool doubleTap)
         {
             var handled = base.OnUserTap(doubleTap);
-            if (doubleTap || !IsEnabled) return handled;
+            if (doubleTap) return handled;
             OnClick();
             return true;
         }

@@ -14,7 +14,6 @@ namespace System.Windows
     public class PropertyMetadata
     {
         public PropertyMetadata(object defaultValue) : this(defaultValue, null) { }
-        public PropertyMetadata(PropertyChangedCallback propertyChangedCallback) : this(null, propertyChangedCallback) { }
         public PropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback)
         {
             DefaultValue = defaultValue;
@@ -205,12 +204,6 @@ namespace System.Windows
             var expression = new BindingExpression(this, dp, binding);
             _bindings[dp] = expression;
             expression.Refresh();
-        }
-
-        internal BindingExpression GetBindingExpression(DependencyProperty dp)
-        {
-            BindingExpression binding;
-            return _bindings.TryGetValue(dp, out binding) ? binding : null;
         }
 
         /// <summary>The DataContext this object's bindings read from.</summary>

@@ -80,12 +80,12 @@ namespace System.Device.Location
 {
     public enum GeoPositionAccuracy
     {
-        Default, High
+        Default
     }
 
     public enum GeoPositionStatus
     {
-        Ready, Initializing, NoData, Disabled
+        Ready
     }
 
     public class GeoCoordinate
@@ -102,7 +102,7 @@ namespace System.Device.Location
 
     public class GeoPosition<T>
     {
-        public GeoPosition(DateTimeOffset timestamp, T position)
+        public GeoPosition(T position)
         {
             Location = position;
         }
@@ -127,12 +127,9 @@ namespace System.Device.Location
 
         public GeoCoordinateWatcher(GeoPositionAccuracy desiredAccuracy)
         {
-            Status = GeoPositionStatus.Disabled;
         }
 
         internal static GeoCoordinate PhonePosition { get; set; }
-
-        public GeoPositionStatus Status { get; private set; }
 
         public GeoPosition<GeoCoordinate> Position { get; private set; }
 
@@ -141,14 +138,12 @@ namespace System.Device.Location
         public void Start()
         {
             lock (_started) if (!_started.Contains(this)) _started.Add(this);
-            Status = GeoPositionStatus.Initializing;
             if (PhonePosition != null) Report(PhonePosition);
         }
 
         public void Stop()
         {
             lock (_started) _started.Remove(this);
-            Status = GeoPositionStatus.Disabled;
         }
 
         internal static void Reset()
@@ -168,8 +163,7 @@ namespace System.Device.Location
 
         private void Report(GeoCoordinate position)
         {
-            Position = new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, position);
-            Status = GeoPositionStatus.Ready;
+            Position = new GeoPosition<GeoCoordinate>(position);
             System.Windows.Threading.Dispatcher.Current.BeginInvoke(() =>
             {
                 if (StatusChanged != null) StatusChanged(this, new GeoPositionStatusChangedEventArgs(GeoPositionStatus.Ready));
@@ -183,17 +177,15 @@ namespace Microsoft.Devices.Sensors
 {
     public class AccelerometerReadingEventArgs : EventArgs
     {
-        internal AccelerometerReadingEventArgs(double x, double y, double z)
+        internal AccelerometerReadingEventArgs(double x, double y)
         {
             X = x;
             Y = y;
-            Z = z;
             Timestamp = DateTimeOffset.Now;
         }
 
         public double X { get; private set; }
         public double Y { get; private set; }
-        public double Z { get; private set; }
         public DateTimeOffset Timestamp { get; private set; }
     }
 
@@ -219,13 +211,13 @@ namespace Microsoft.Devices.Sensors
             lock (_started) _started.Clear();
         }
 
-        internal static void Feed(double x, double y, double z)
+        internal static void Feed(double x, double y)
         {
             List<Accelerometer> started;
             lock (_started) started = new List<Accelerometer>(_started);
             foreach (var sensor in started)
             {
-                if (sensor.ReadingChanged != null) sensor.ReadingChanged(sensor, new AccelerometerReadingEventArgs(x, y, z));
+                if (sensor.ReadingChanged != null) sensor.ReadingChanged(sensor, new AccelerometerReadingEventArgs(x, y));
             }
         }
     }
@@ -245,8 +237,13 @@ namespace Microsoft.Xna.Framework
     {
         public static Stream OpenStream(string name)
         {
+            return File.OpenRead(InstallPath(name));
+        }
+
+        internal static string InstallPath(string name)
+        {
             var folder = Path.GetDirectoryName(Application.Current.GetType().Assembly.Location);
-            return File.OpenRead(Path.Combine(folder, name.TrimStart('.', '/').Replace('\\', '/')));
+            return Path.Combine(folder, name.TrimStart('.', '/').Replace('\\', '/'));
         }
     }
 }
@@ -255,7 +252,7 @@ namespace Microsoft.Xna.Framework.Audio
 {
     public enum SoundState
     {
-        Playing, Paused, Stopped
+        Playing, Stopped
     }
 
     /// <summary>A WAV sound; the phone tells its user what plays.</summary>

@@ -6,14 +6,13 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Globalization;
 using System.Windows.Markup;
 
 namespace System.Windows.Media
 {
     public enum Stretch
     {
-        None, Fill, Uniform, UniformToFill
+        None, Uniform
     }
 
     public struct Color
@@ -26,11 +25,6 @@ namespace System.Windows.Media
         public static Color FromArgb(byte a, byte r, byte g, byte b)
         {
             return new Color { A = a, R = r, G = g, B = b };
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "#{0:X2}{1:X2}{2:X2}{3:X2}", A, R, G, B);
         }
     }
 
@@ -47,19 +41,12 @@ namespace System.Windows.Media
 
     public class SolidColorBrush : Brush
     {
-        public SolidColorBrush() { }
-
         public SolidColorBrush(Color color)
         {
             Color = color;
         }
 
         public Color Color { get; set; }
-
-        public override string ToString()
-        {
-            return Color.ToString();
-        }
     }
 
     public class GradientStop : DependencyObject
@@ -153,12 +140,6 @@ namespace System.Windows.Media
 
     public class Geometry : DependencyObject
     {
-        internal Geometry(string data)
-        {
-            Data = data;
-        }
-
-        internal string Data { get; private set; }
     }
 
     public abstract class ImageSource : DependencyObject
@@ -219,12 +200,9 @@ namespace System.Windows.Media.Animation
 {
     public struct Duration
     {
-        public Duration(TimeSpan timeSpan) : this()
+        public Duration(TimeSpan timeSpan)
         {
-            TimeSpan = timeSpan;
         }
-
-        public TimeSpan TimeSpan { get; private set; }
     }
 
     public abstract class Timeline : DependencyObject

@@ -27,7 +27,6 @@ using Microsoft.Phone.Scheduler;
 using Microsoft.Phone.Shell;
 
 [assembly: InternalsVisibleTo("Telerik")]
-[assembly: InternalsVisibleTo("FlurryWP7SDK")]
 [assembly: InternalsVisibleTo("NightStandClock.Tests")]
 
 namespace WindowsPhone
@@ -202,19 +201,17 @@ namespace WindowsPhone
             }
         }
 
-        /// <summary>An exception escaped: the app hears of it and, unless it handles it, ends.</summary>
+        /// <summary>An exception escaped: the app hears of it and ends.</summary>
         private static void Unhandled(Exception ex)
         {
-            var handled = false;
             try
             {
-                handled = Application.Current != null && Application.Current.RaiseUnhandledException(ex);
+                if (Application.Current != null) Application.Current.RaiseUnhandledException();
             }
             catch (Exception inner)
             {
                 Tell("unhandled exception in UnhandledException: " + inner.Message);
             }
-            if (handled) return;
             Tell("the app ended: unhandled " + ex.GetType().Name + ": " + ex.Message);
             _running = false;
         }
@@ -427,7 +424,7 @@ namespace WindowsPhone
         /// <summary>Shakes the phone: strong readings to and fro, from the sensor's thread.</summary>
         public static void Shake()
         {
-            for (var i = 0; i < 12; i++) Accelerometer.Feed(i % 2 == 0 ? 1.8 : -1.8, 0, -1);
+            for (var i = 0; i < 12; i++) Accelerometer.Feed(i % 2 == 0 ? 1.8 : -1.8, 0);
             Settle();
         }
 
@@ -447,7 +444,7 @@ namespace WindowsPhone
                     Frame.GoBack();
                     return;
                 }
-                Page.NavigatedFrom(new System.Windows.Navigation.NavigationEventArgs(null, new Uri("app://external/"), System.Windows.Navigation.NavigationMode.Back));
+                Page.NavigatedFrom(new System.Windows.Navigation.NavigationEventArgs(System.Windows.Navigation.NavigationMode.Back));
                 PhoneApplicationService.Current.RaiseClosing();
                 foreach (var service in Application.Current.ApplicationLifetimeObjects.OfType<IApplicationService>()) service.StopService();
                 Tell("the app closed");
@@ -462,7 +459,7 @@ namespace WindowsPhone
         {
             Invoke(() =>
             {
-                Page.NavigatedFrom(new System.Windows.Navigation.NavigationEventArgs(null, new Uri("app://external/"), System.Windows.Navigation.NavigationMode.New));
+                Page.NavigatedFrom(new System.Windows.Navigation.NavigationEventArgs(System.Windows.Navigation.NavigationMode.New));
                 PhoneApplicationService.Current.RaiseDeactivated();
                 Dispatcher.Current.Paused = true;
             });
@@ -474,7 +471,7 @@ namespace WindowsPhone
             {
                 Dispatcher.Current.Paused = false;
                 PhoneApplicationService.Current.RaiseActivated(true);
-                Page.NavigatedTo(new System.Windows.Navigation.NavigationEventArgs(Page, Frame.CurrentSource, System.Windows.Navigation.NavigationMode.Back));
+                Page.NavigatedTo(new System.Windows.Navigation.NavigationEventArgs(System.Windows.Navigation.NavigationMode.Back));
             });
             Settle();
         }
@@ -490,6 +487,8 @@ namespace WindowsPhone
                 if (tile.Front != null) Describe(tile.Front, 1, text);
                 text.AppendLine("tile back:");
                 if (tile.Back != null) Describe(tile.Back, 1, text);
+                if (!string.IsNullOrEmpty(tile.BackTitle)) text.AppendLine("  title \"" + tile.BackTitle + "\"");
+                if (!string.IsNullOrEmpty(tile.BackContent)) text.AppendLine("  content \"" + tile.BackContent + "\"");
                 return text.ToString();
             });
         }

@@ -21,34 +21,21 @@ namespace System.Windows.Navigation
 {
     public enum NavigationMode
     {
-        New, Back, Forward, Refresh, Reset
+        New, Back
     }
 
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri, NavigationMode mode)
+        public NavigationEventArgs(NavigationMode mode)
         {
-            Content = content;
-            Uri = uri;
             NavigationMode = mode;
         }
 
-        public object Content { get; private set; }
-        public Uri Uri { get; private set; }
         public NavigationMode NavigationMode { get; private set; }
     }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception exception)
-        {
-            Uri = uri;
-            Exception = exception;
-        }
-
-        public Uri Uri { get; private set; }
-        public Exception Exception { get; private set; }
-        public bool Handled { get; set; }
     }
 
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
@@ -129,12 +116,6 @@ namespace Microsoft.Phone.Controls
 
     public class OrientationChangedEventArgs : EventArgs
     {
-        public OrientationChangedEventArgs(PageOrientation orientation)
-        {
-            Orientation = orientation;
-        }
-
-        public PageOrientation Orientation { get; private set; }
     }
 
     public class PhoneApplicationPage : Page
@@ -168,13 +149,13 @@ namespace Microsoft.Phone.Controls
                 : (SupportedOrientations & SupportedPageOrientation.Portrait) != 0;
             if (!supported || Orientation == orientation) return;
             Orientation = orientation;
-            OnOrientationChanged(new OrientationChangedEventArgs(orientation));
+            OnOrientationChanged(new OrientationChangedEventArgs());
         }
     }
 
     public class PhoneApplicationFrame : ContentControl
     {
-        private readonly Stack<KeyValuePair<Uri, PhoneApplicationPage>> _backStack = new Stack<KeyValuePair<Uri, PhoneApplicationPage>>();
+        private readonly Stack<PhoneApplicationPage> _backStack = new Stack<PhoneApplicationPage>();
 
         public PhoneApplicationFrame()
         {
@@ -183,8 +164,6 @@ namespace Microsoft.Phone.Controls
 
         /// <summary>The frame the phone shows; the app creates it.</summary>
         internal static PhoneApplicationFrame Current { get; set; }
-
-        internal Uri CurrentSource { get; private set; }
 
         internal PageOrientation DeviceOrientation { get; set; }
 
@@ -203,40 +182,37 @@ namespace Microsoft.Phone.Controls
             {
                 page = CreatePage(source);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var args = new NavigationFailedEventArgs(source, ex);
-                if (NavigationFailed != null) NavigationFailed(this, args);
-                if (!args.Handled) throw;
-                return false;
+                if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs());
+                throw;
             }
             var old = Content as PhoneApplicationPage;
             if (old != null)
             {
-                old.NavigatedFrom(new NavigationEventArgs(page, source, NavigationMode.New));
-                _backStack.Push(new KeyValuePair<Uri, PhoneApplicationPage>(CurrentSource, old));
+                old.NavigatedFrom(new NavigationEventArgs(NavigationMode.New));
+                _backStack.Push(old);
             }
-            Show(page, source, NavigationMode.New);
+            Show(page, NavigationMode.New);
             return true;
         }
 
         public void GoBack()
         {
             if (_backStack.Count == 0) throw new InvalidOperationException("Cannot go back.");
-            var entry = _backStack.Pop();
+            var page = _backStack.Pop();
             var old = Content as PhoneApplicationPage;
-            if (old != null) old.NavigatedFrom(new NavigationEventArgs(entry.Value, entry.Key, NavigationMode.Back));
-            Show(entry.Value, entry.Key, NavigationMode.Back);
+            if (old != null) old.NavigatedFrom(new NavigationEventArgs(NavigationMode.Back));
+            Show(page, NavigationMode.Back);
         }
 
-        private void Show(PhoneApplicationPage page, Uri source, NavigationMode mode)
+        private void Show(PhoneApplicationPage page, NavigationMode mode)
         {
-            CurrentSource = source;
             var supported = page.SupportedOrientations;
             var landscape = (DeviceOrientation & PageOrientation.Landscape) != 0;
             page.Orientation = landscape && (supported & SupportedPageOrientation.Landscape) != 0 ? DeviceOrientation : PageOrientation.PortraitUp;
             Content = page;
-            var args = new NavigationEventArgs(page, source, mode);
+            var args = new NavigationEventArgs(mode);
             if (Navigated != null) Navigated(this, args);
             page.NavigatedTo(args);
         }

@@ -11,6 +11,9 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using Microsoft.Xna.Framework;
 using WindowsPhone;
 
 namespace Microsoft.Phone.Shell
@@ -108,13 +111,18 @@ namespace Microsoft.Phone.Shell
 
         internal UIElement Front { get; set; }
         internal UIElement Back { get; set; }
+        internal string BackTitle { get; private set; }
+        internal string BackContent { get; private set; }
 
+        /// <summary>A back image takes the place of the drawn back; one the app's package does not hold shows nothing.</summary>
         public void Update(ShellTileData data)
         {
             var standard = data as StandardTileData;
             if (standard == null) return;
-            // A back image that is not in the package shows nothing, so the back is blank.
-            if (standard.BackBackgroundImage != null) Back = null;
+            var image = standard.BackBackgroundImage;
+            if (image != null) Back = File.Exists(TitleContainer.InstallPath(image.OriginalString)) ? new Image { Source = new BitmapImage(image) } : null;
+            if (standard.BackTitle != null) BackTitle = standard.BackTitle;
+            if (standard.BackContent != null) BackContent = standard.BackContent;
         }
     }
 }
@@ -187,7 +195,7 @@ namespace Microsoft.Phone.Scheduler
 {
     public enum RecurrenceInterval
     {
-        None, Daily, Weekly, Monthly, EndOfMonth, Yearly
+        None, Daily, Weekly
     }
 
     public abstract class ScheduledAction

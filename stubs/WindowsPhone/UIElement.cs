@@ -5,7 +5,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Windows.Data;
 using System.Windows.Threading;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -19,7 +18,7 @@ namespace System.Windows
 
     public enum HorizontalAlignment
     {
-        Left, Center, Right, Stretch
+        Left, Center, Stretch
     }
 
     public enum VerticalAlignment
@@ -176,21 +175,10 @@ namespace System.Windows
         public ResourceDictionary Resources
         {
             get { return _resources ?? (_resources = new ResourceDictionary()); }
-            set { _resources = value; }
-        }
-
-        internal bool HasResources
-        {
-            get { return _resources != null; }
         }
 
         public event RoutedEventHandler Loaded;
         public event RoutedEventHandler Unloaded;
-
-        public void SetBinding(DependencyProperty dp, Binding binding)
-        {
-            base.SetBinding(dp, binding);
-        }
 
         public object FindName(string name)
         {
@@ -231,7 +219,7 @@ namespace System.Windows
 
         internal override void OnParentContextChanged()
         {
-            if (!HasLocalValue(DataContextProperty) || GetBindingExpression(DataContextProperty) != null)
+            if (!HasLocalValue(DataContextProperty))
             {
                 OnInheritedContextChanged();
             }

@@ -23,13 +23,12 @@ namespace System.Windows
     {
         internal XElement Xaml { get; set; }
         internal object EventRoot { get; set; }
-        internal List<object> Ancestors { get; set; }
 
         public DependencyObject LoadContent()
         {
             var element = Xaml.Elements().FirstOrDefault();
             if (element == null) return null;
-            var loader = new XamlLoader(EventRoot, new Dictionary<string, object>(), Ancestors);
+            var loader = new XamlLoader(EventRoot, new Dictionary<string, object>());
             var content = (DependencyObject)loader.Create(element);
             var root = content as FrameworkElement;
             if (root != null) root.NameScope = loader.Names;
@@ -49,13 +48,11 @@ namespace System.Windows
         private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
 
         private readonly object _eventRoot;
-        private readonly List<object> _ancestors;
 
-        internal XamlLoader(object eventRoot, Dictionary<string, object> names, List<object> ancestors)
+        internal XamlLoader(object eventRoot, Dictionary<string, object> names)
         {
             _eventRoot = eventRoot;
             Names = names;
-            _ancestors = new List<object>(ancestors ?? new List<object>());
         }
 
         internal Dictionary<string, object> Names { get; private set; }
@@ -63,7 +60,7 @@ namespace System.Windows
         internal static void Load(object root, Stream stream)
         {
             var doc = XDocument.Load(stream);
-            var loader = new XamlLoader(root, new Dictionary<string, object>(), null);
+            var loader = new XamlLoader(root, new Dictionary<string, object>());
             var element = root as FrameworkElement;
             if (element != null) element.NameScope = loader.Names;
             loader.Populate(root, doc.Root);
@@ -74,7 +71,7 @@ namespace System.Windows
             var type = ResolveType(element.Name);
             if (type == typeof(DataTemplate))
             {
-                return new DataTemplate { Xaml = element, EventRoot = _eventRoot, Ancestors = new List<object>(_ancestors) };
+                return new DataTemplate { Xaml = element, EventRoot = _eventRoot };
             }
             var instance = Activator.CreateInstance(type);
             Populate(instance, element);
@@ -83,39 +80,31 @@ namespace System.Windows
 
         private void Populate(object target, XElement element)
         {
-            _ancestors.Add(target);
-            try
+            var name = (string)element.Attribute(X + "Name") ?? (string)element.Attribute("Name");
+            if (name != null)
             {
-                var name = (string)element.Attribute(X + "Name") ?? (string)element.Attribute("Name");
-                if (name != null)
-                {
-                    Names[name] = target;
-                    if (target is FrameworkElement) ((FrameworkElement)target).Name = name;
-                }
-                foreach (var attribute in element.Attributes())
-                {
-                    if (attribute.IsNamespaceDeclaration || attribute.Name.Namespace == X || attribute.Name.LocalName == "Name") continue;
-                    SetAttribute(target, attribute);
-                }
-                var content = new List<object>();
-                foreach (var child in element.Elements())
-                {
-                    var dot = child.Name.LocalName.IndexOf('.');
-                    if (dot > 0)
-                    {
-                        SetPropertyElement(target, child, child.Name.LocalName.Substring(dot + 1));
-                    }
-                    else
-                    {
-                        content.Add(Create(child));
-                    }
-                }
-                if (content.Count > 0) SetContent(target, content);
+                Names[name] = target;
+                if (target is FrameworkElement) ((FrameworkElement)target).Name = name;
             }
-            finally
+            foreach (var attribute in element.Attributes())
             {
-                _ancestors.RemoveAt(_ancestors.Count - 1);
+                if (attribute.IsNamespaceDeclaration || attribute.Name.Namespace == X || attribute.Name.LocalName == "Name") continue;
+                SetAttribute(target, attribute);
             }
+            var content = new List<object>();
+            foreach (var child in element.Elements())
+            {
+                var dot = child.Name.LocalName.IndexOf('.');
+                if (dot > 0)
+                {
+                    SetPropertyElement(target, child, child.Name.LocalName.Substring(dot + 1));
+                }
+                else
+                {
+                    content.Add(Create(child));
+                }
+            }
+            if (content.Count > 0) SetContent(target, content);
         }
 
         private void SetContent(object target, List<object> content)
@@ -145,8 +134,7 @@ namespace System.Windows
             {
                 foreach (var child in children)
                 {
-                    var key = (string)child.Attribute(X + "Key") ?? (string)child.Attribute(X + "Name");
-                    dictionary[key] = Create(child);
+                    dictionary[(string)child.Attribute(X + "Key")] = Create(child);
                 }
                 return;
             }
@@ -214,7 +202,6 @@ namespace System.Windows
 
         private object Convert(string text, Type type)
         {
-            if (text.StartsWith("{}")) return text.Substring(2);
             if (text.StartsWith("{")) return MarkupExtension(text);
             return XamlValues.FromString(text, type);
         }
@@ -227,8 +214,6 @@ namespace System.Windows
             var arguments = SplitArguments(space < 0 ? string.Empty : inner.Substring(space + 1));
             switch (kind)
             {
-                case "x:Null":
-                    return null;
                 case "StaticResource":
                     return FindResource(arguments[0]);
                 case "Binding":
@@ -274,16 +259,9 @@ namespace System.Windows
             return result;
         }
 
-        /// <summary>Up the elements being loaded, then the application, then the phone's theme.</summary>
-        private object FindResource(string key)
+        /// <summary>The application's resources, then the phone's theme.</summary>
+        private static object FindResource(string key)
         {
-            for (var i = _ancestors.Count - 1; i >= 0; i--)
-            {
-                var element = _ancestors[i] as FrameworkElement;
-                if (element != null && element.HasResources && element.Resources.ContainsKey(key)) return element.Resources[key];
-                var application = _ancestors[i] as Application;
-                if (application != null && application.Resources.ContainsKey(key)) return application.Resources[key];
-            }
             if (Application.Current != null && Application.Current.Resources.ContainsKey(key)) return Application.Current.Resources[key];
             var theme = XamlValues.ThemeResource(key);
             if (theme == null) throw new InvalidOperationException("No resource " + key);
@@ -345,21 +323,15 @@ namespace System.Windows
             var underlying = Nullable.GetUnderlyingType(type) ?? type;
             if (underlying == typeof(string) || underlying == typeof(object)) return text;
             if (underlying.IsEnum) return Enum.Parse(underlying, text, true);
-            if (underlying == typeof(double)) return text == "Auto" ? double.NaN : double.Parse(text, CultureInfo.InvariantCulture);
+            if (underlying == typeof(double)) return double.Parse(text, CultureInfo.InvariantCulture);
             if (underlying == typeof(Brush) || underlying == typeof(SolidColorBrush)) return new SolidColorBrush(ParseColor(text));
-            if (underlying == typeof(Color)) return ParseColor(text);
             if (underlying == typeof(Uri)) return new Uri(text, UriKind.RelativeOrAbsolute);
             if (underlying == typeof(ImageSource)) return new BitmapImage(new Uri(text, UriKind.RelativeOrAbsolute));
-            if (underlying == typeof(Geometry)) return new Geometry(text);
-            if (underlying == typeof(TimeSpan)) return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
-            if (underlying == typeof(Media.Animation.Duration)) return new Media.Animation.Duration(TimeSpan.Parse(text, CultureInfo.InvariantCulture));
-            if (underlying == typeof(Thickness) || underlying == typeof(Point))
+            if (underlying == typeof(Geometry)) return new Geometry();
+            if (underlying == typeof(Thickness))
             {
                 var parts = text.Split(',', ' ').Where(p => p.Length > 0).Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();
-                if (underlying == typeof(Point)) return new Point(parts[0], parts[1]);
-                return parts.Length == 1 ? new Thickness(parts[0], parts[0], parts[0], parts[0])
-                    : parts.Length == 2 ? new Thickness(parts[0], parts[1], parts[0], parts[1])
-                    : new Thickness(parts[0], parts[1], parts[2], parts[3]);
+                return new Thickness(parts[0], parts[1], parts[2], parts[3]);
             }
             return System.Convert.ChangeType(text, underlying, CultureInfo.InvariantCulture);
         }
@@ -379,20 +351,11 @@ namespace System.Windows
 
         private static Color ParseColor(string text)
         {
-            if (text.StartsWith("#"))
-            {
-                var hex = text.Substring(1);
-                if (hex.Length == 6) hex = "FF" + hex;
-                var argb = uint.Parse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-                return Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
-            }
             switch (text)
             {
                 case "Black": return Colors.Black;
                 case "White": return Colors.White;
                 case "Transparent": return Colors.Transparent;
-                case "Red": return Color.FromArgb(255, 255, 0, 0);
-                case "Gray": return Color.FromArgb(255, 128, 128, 128);
                 default: throw new FormatException("Unknown colour " + text);
             }
         }
@@ -404,9 +367,7 @@ namespace System.Windows
             switch (key)
             {
                 case "PhoneForegroundBrush": return new SolidColorBrush(Colors.White);
-                case "PhoneBackgroundBrush": return new SolidColorBrush(Colors.Black);
                 case "PhoneAccentBrush": return new SolidColorBrush(Color.FromArgb(255, 27, 161, 226));
-                case "PhoneSubtleBrush": return new SolidColorBrush(Color.FromArgb(153, 255, 255, 255));
                 default: return null;
             }
         }
