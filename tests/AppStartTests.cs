@@ -3,7 +3,6 @@
  */
 using System;
 using System.Globalization;
-using System.IO;
 using WindowsPhone;
 using Xunit;
 
@@ -28,27 +27,6 @@ namespace NightStandClock.Tests
 
                 Assert.DoesNotContain("CONTINUE TRIAL", phone.Screen);
                 Assert.Equal(now.ToString("hh:mm"), hours + ":" + minutes);
-            }
-        }
-
-        [Fact]
-        public void ClosingWithBackSavesTheSettingsAndTheNextStartRestoresThem()
-        {
-            using (var phone = new PhoneSession())
-            {
-                phone.Start();
-                Phone.Tap("CONTINUE TRIAL");
-                Phone.Invoke(() => App.ViewModel.Use24HoursMode = true);
-                Phone.Back();
-
-                Assert.False(Phone.IsRunning);
-                Assert.True(File.Exists(Path.Combine(phone.Storage, "ApplicationSettings.xml")));
-
-                phone.Start();
-                Phone.Tap("CONTINUE TRIAL");
-                PhoneSession.FaceTicked();
-                Assert.Equal(DateTime.Now.ToString("HH"), phone.Shown("hoursLed"));
-                Assert.True(Phone.Invoke(() => App.ViewModel.Use24HoursMode));
             }
         }
     }

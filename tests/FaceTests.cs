@@ -154,26 +154,5 @@ namespace NightStandClock.Tests
                 Assert.DoesNotContain("flashlightGrid", phone.Screen);
             }
         }
-
-        [Fact]
-        public void SecondsAndDateShowAsTheSettingsSay()
-        {
-            using (var phone = new PhoneSession())
-            {
-                phone.StartPastTrial();
-                Assert.DoesNotContain("secondsLed", phone.Screen);
-                Assert.Contains("TextBlock #date \"" + DateTime.Now.ToString("dddd, d MMMM") + "\"", phone.Screen);
-
-                Phone.Invoke(() =>
-                {
-                    App.ViewModel.ThemeViewModel.ShowSeconds = true;
-                    App.ViewModel.ShowDate = false;
-                });
-                Phone.Wait(1.1);
-                var shown = Phone.Invoke(() => new[] { App.ViewModel.ThemeViewModel.Seconds, phone.Shown("secondsLed") });
-                Assert.Equal(shown[0], shown[1]);
-                Assert.DoesNotContain("#date", phone.Screen);
-            }
-        }
     }
 }

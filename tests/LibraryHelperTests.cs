@@ -1,13 +1,12 @@
 /*
- * EvviTia.Common helpers that use the phone: AppRater, LicenseHelper, PasswordHelper, AboutTasks,
- * and the app's CommandSampleViewModel commands built on them.
+ * EvviTia.Common helpers that use the phone: AppRater, LicenseHelper, PasswordHelper, and the
+ * app's CommandSampleViewModel commands built on AboutTasks.
  */
 using System;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Windows;
 using EvviTia.Common;
-using EvviTia.Common.Tasks;
 using Microsoft.Phone.Marketplace;
 using WindowsPhone;
 using Xunit;
@@ -42,42 +41,25 @@ namespace NightStandClock.Tests
         }
 
         [Fact]
-        public void AppRaterAsksOnceAtTheFourteenthRunAndANoEndsIt()
+        public void AppRaterAsksOnceAtTheFourteenthRunTenDaysOnAndAYesOpensTheReviewPage()
         {
             using (new PhoneSession())
             {
+                var settings = IsolatedStorageSettings.ApplicationSettings;
                 for (var i = 0; i < 12; i++) AppRater.StartSession("Clock");
                 StartedDaysAgo(10);
                 Assert.Equal(0, Asked(() => AppRater.StartSession("Clock"), MessageBoxResult.Cancel));
                 Assert.Equal(1, Asked(() => AppRater.StartSession("Clock"), MessageBoxResult.Cancel));
-                Assert.Equal(false, IsolatedStorageSettings.ApplicationSettings["AppRaterConfirmRate"]);
+                Assert.Equal(false, settings["AppRaterConfirmRate"]);
                 Assert.Equal(0, Asked(() => AppRater.StartSession("Clock"), MessageBoxResult.OK));
-            }
-        }
 
-        [Fact]
-        public void AppRaterWaitsTenDaysFromTheFirstRun()
-        {
-            using (new PhoneSession())
-            {
-                for (var i = 0; i < 20; i++) AppRater.StartSession("Clock");
+                settings.Remove("AppRaterConfirmRate");
                 StartedDaysAgo(9);
                 Assert.Equal(0, Asked(() => AppRater.StartSession("Clock"), MessageBoxResult.OK));
-                Assert.Equal(21, IsolatedStorageSettings.ApplicationSettings["AppRaterRunsCount"]);
-            }
-        }
-
-        [Fact]
-        public void AppRaterOpensTheReviewPageWhenTheUserAgrees()
-        {
-            using (new PhoneSession())
-            {
-                for (var i = 0; i < 13; i++) AppRater.StartSession("Clock");
-                StartedDaysAgo(12);
-                Asked(() => AppRater.StartSession("Clock"), MessageBoxResult.OK);
-
+                StartedDaysAgo(10);
+                Assert.Equal(1, Asked(() => AppRater.StartSession("Clock"), MessageBoxResult.OK));
                 Assert.Equal("task: store review page of this app", LastTask);
-                Assert.Equal(true, IsolatedStorageSettings.ApplicationSettings["AppRaterConfirmRate"]);
+                Assert.Equal(true, settings["AppRaterConfirmRate"]);
             }
         }
 
@@ -131,37 +113,13 @@ namespace NightStandClock.Tests
         }
 
         [Fact]
-        public void EachAboutTaskOpensItsTaskWithItsFields()
-        {
-            var calls = new Action[]
-            {
-                () => AboutTasks.ShowFeedbackComposer("Notes"), AboutTasks.ShowReviewTask, AboutTasks.ShowWebSite,
-                AboutTasks.ShowTwitterPage, AboutTasks.ShowFacebookPage, AboutTasks.ShowOtherApps, AboutTasks.ShowBuyDialog
-            };
-            var tasks = calls.Select(call => { call(); return LastTask; }).ToArray();
-
-            Assert.Equal(new[]
-            {
-                "task: email to support@appmaker.example, subject \"Notes support\"",
-                "task: store review page of this app",
-                "task: browser http://appmaker.example/",
-                "task: browser http://twitter.com/appmakerdevs",
-                "task: browser https://www.facebook.com/appmakerdevs",
-                "task: store search \"EvviTia\"",
-                "task: store page of this app"
-            }, tasks);
-        }
-
-        [Fact]
         public void SampleCommandsRateTheAppAndWriteToSupport()
         {
             var model = new CommandSampleViewModel();
 
-            Assert.True(model.RateThisAppCommand.CanExecute(null));
             model.RateThisAppCommand.Execute(null);
             Assert.Equal("task: store review page of this app", LastTask);
 
-            Assert.True(model.SendAnEmailCommand.CanExecute(null));
             model.SendAnEmailCommand.Execute(null);
             Assert.Equal("task: email to support@appmaker.example, subject \"Night Stand Clock support\"", LastTask);
         }

@@ -3,6 +3,7 @@
  * kept across restarts, and the about item's tasks.
  */
 using System;
+using System.IO;
 using System.Linq;
 using WindowsPhone;
 using Xunit;
@@ -17,6 +18,8 @@ namespace NightStandClock.Tests
             using (var phone = new PhoneSession())
             {
                 phone.StartPastTrial();
+                Assert.DoesNotContain("secondsLed", phone.Screen);
+                Assert.Contains("TextBlock #date \"" + DateTime.Now.ToString("dddd, d MMMM") + "\"", phone.Screen);
                 Phone.Tap("infoButton");
                 Assert.StartsWith("SettingsPage", phone.Screen);
                 Phone.SwipeToPivot("general");
@@ -27,7 +30,8 @@ namespace NightStandClock.Tests
 
                 PhoneSession.FaceTicked();
                 Assert.Equal(DateTime.Now.ToString("HH"), phone.Shown("hoursLed"));
-                Assert.Contains("#secondsLed", phone.Screen);
+                var seconds = Phone.Invoke(() => new[] { App.ViewModel.ThemeViewModel.Seconds, phone.Shown("secondsLed") });
+                Assert.Equal(seconds[0], seconds[1]);
                 Assert.DoesNotContain("#date", phone.Screen);
             }
         }
@@ -109,10 +113,16 @@ namespace NightStandClock.Tests
                 PhoneSession.AddAlarm("07:00", "Saturday", null);
                 PhoneSession.AddAlarm("08:00", "Sunday", "late");
                 Phone.Tap("08:00");
+                Phone.SwipeToPivot("general");
+                Phone.Tap("24 hour clock");
                 Phone.Back();
                 Phone.Back();
+                Assert.False(Phone.IsRunning);
+                Assert.True(File.Exists(Path.Combine(phone.Storage, "ApplicationSettings.xml")));
 
                 phone.StartPastTrial();
+                PhoneSession.FaceTicked();
+                Assert.Equal(DateTime.Now.ToString("HH"), phone.Shown("hoursLed"));
                 Phone.Tap("infoButton");
                 Assert.Contains("AlarmToggleSwitch \"07:00\" CommentText \"saturday\" AlarmName \"wake up\" [on]", phone.Screen);
                 Assert.Contains("AlarmToggleSwitch \"08:00\" CommentText \"sunday\" AlarmName \"late\" [off]", phone.Screen);
@@ -135,10 +145,17 @@ namespace NightStandClock.Tests
                     Phone.Tap(button);
                 }
 
-                var tasks = Phone.Record.Where(r => r.StartsWith("task: ")).ToList();
-                Assert.Equal(8, tasks.Count);
-                Assert.Equal("task: email to support@appmaker.example, subject \"Night Stand Clock support\"", tasks[0]);
-                Assert.Equal("task: browser http://evvitia.com/clock-privacy-policy.html", tasks[7]);
+                Assert.Equal(new[]
+                {
+                    "task: email to support@appmaker.example, subject \"Night Stand Clock support\"",
+                    "task: store review page of this app",
+                    "task: browser http://appmaker.example/",
+                    "task: browser http://twitter.com/appmakerdevs",
+                    "task: browser https://www.facebook.com/appmakerdevs",
+                    "task: store search \"EvviTia\"",
+                    "task: store page of this app",
+                    "task: browser http://evvitia.com/clock-privacy-policy.html"
+                }, Phone.Record.Where(r => r.StartsWith("task: ")));
                 Assert.Contains("analytics: Open_About", Phone.Record);
             }
         }

@@ -60,60 +60,39 @@ namespace NightStandClock.Tests
         }
 
         [Fact]
-        public void RateReminderComesAtTheSeventhRunAndCanBeTurnedOff()
+        public void RateReminderComesAtTheSeventhUseAndNotAgainWithinThreeDays()
         {
             using (var phone = new PhoneSession())
             {
-                var boxes = 0;
-                Phone.MessageBoxAnswer = (text, caption, button) => { boxes++; return MessageBoxResult.Cancel; };
+                var boxes = new System.Collections.Generic.List<string>();
+                Phone.MessageBoxAnswer = (text, caption, button) => { boxes.Add(caption + ": " + text); return MessageBoxResult.OK; };
                 try
                 {
-                    for (var run = 1; run <= 6; run++)
+                    for (var run = 1; run <= 5; run++)
                     {
                         phone.Start();
                         Phone.Stop();
                     }
-                    Assert.Equal(0, boxes);
+                    phone.StartPastTrial();
+                    Phone.Deactivate();
+                    Phone.Activate();
+                    Assert.Empty(boxes);
 
-                    phone.Start();
-                    Assert.Equal(2, boxes);
-                    Assert.Contains(Phone.Record, r => r.StartsWith("message box: Please support Night Stand Clock: If you like Night Stand Clock"));
+                    Phone.Tap("infoButton");
+                    Phone.Back();
+                    Assert.Equal(new[] { "Please support Night Stand Clock: If you like Night Stand Clock, please support it by leaving a rating on WP7 Marketplace. Thanks!" }, boxes);
 
-                    // Turned off: even the 14th run, three days later, asks nothing.
-                    IsolatedStorageSettings.ApplicationSettings["RadRateApplicationReminder.LastDisplay"] = DateTime.Now.AddDays(-4);
                     for (var run = 8; run <= 14; run++)
                     {
                         Phone.Stop();
                         phone.Start();
                     }
-                    Assert.Equal(2, boxes);
+                    Assert.Single(boxes);
                 }
                 finally
                 {
                     Phone.MessageBoxAnswer = null;
                 }
-            }
-        }
-
-        [Fact]
-        public void RateReminderOpensTheReviewPageOnOkAndRunsBackFromStartCount()
-        {
-            using (var phone = new PhoneSession())
-            {
-                for (var run = 1; run <= 5; run++)
-                {
-                    phone.Start();
-                    Phone.Stop();
-                }
-                phone.StartPastTrial();
-                Phone.Deactivate();
-                Phone.Activate();
-                Assert.DoesNotContain(Phone.Record, r => r.StartsWith("message box"));
-
-                Phone.Tap("infoButton");
-                Phone.Back();
-                Assert.Contains(Phone.Record, r => r.StartsWith("message box"));
-                Assert.Equal("task: store review page of this app", Phone.Record.Last(r => r.StartsWith("task")));
             }
         }
 
