@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Device.Location;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -108,7 +107,7 @@ namespace WindowsPhone
                     service.StartService(new ApplicationServiceContext());
                 }
                 if (PhoneApplicationService.Current != null) PhoneApplicationService.Current.RaiseLaunching();
-                PhoneApplicationFrame.Current.Navigate(new Uri(StartPage(app), UriKind.Relative));
+                PhoneApplicationFrame.Current.Navigate(new Uri(StartPage(), UriKind.Relative));
             });
             Settle();
         }
@@ -128,10 +127,9 @@ namespace WindowsPhone
             if (root != null) root.RaiseUnloaded();
         }
 
-        private static string StartPage(Application app)
+        private static string StartPage()
         {
-            var folder = Path.GetDirectoryName(app.GetType().Assembly.Location);
-            var manifest = XDocument.Load(Path.Combine(folder, "Properties", "WMAppManifest.xml"));
+            var manifest = XDocument.Load(Microsoft.Xna.Framework.TitleContainer.InstallPath("Properties/WMAppManifest.xml"));
             var task = manifest.Descendants().First(e => e.Name.LocalName == "DefaultTask");
             return "/" + ((string)task.Attribute("NavigationPage")).TrimStart('/');
         }
