@@ -50,6 +50,8 @@ namespace NightStandClock.Tests
         {
             var monthly = new Recurrence { Type = RecurrenceType.Monthly, DayOfMonth = 31, StartDateTime = D(1, 31) };
             Assert.Equal(new[] { D(1, 31), D(2, 28), D(3, 31), D(4, 30) }, Points(monthly, D(1, 1), 4));
+            var fifthFromTheTenth = new Recurrence { Type = RecurrenceType.Monthly, DayOfMonth = 5, StartDateTime = D(1, 10) };
+            Assert.Equal(new[] { D(2, 5), D(3, 5) }, Points(fifthFromTheTenth, D(1, 1), 2));
 
             var secondTuesday = new Recurrence { Type = RecurrenceType.MontNth, OccurrenceInMonth = OccurrenceInMonth.Second, DaysOfWeek = DaysOfWeek.Tuesday, StartDateTime = D(1, 1) };
             Assert.Equal(new[] { D(1, 13), D(2, 10) }, Points(secondTuesday, D(1, 1), 2));
@@ -68,6 +70,8 @@ namespace NightStandClock.Tests
 
             var yearly = new Recurrence { Type = RecurrenceType.Yearly, MonthOfYear = 2, DayOfMonth = 29, StartDateTime = D(1, 1) };
             Assert.Equal(new[] { D(2, 28), new DateTime(2027, 2, 28), new DateTime(2028, 2, 29) }, Points(yearly, D(1, 1), 3));
+            yearly.StartDateTime = new DateTime(2027, 3, 1);
+            Assert.Equal(new DateTime(2028, 2, 29), yearly.GetNextPoint(D(1, 1)));
 
             var lastMondayOfMay = new Recurrence { Type = RecurrenceType.YearNth, MonthOfYear = 5, OccurrenceInMonth = OccurrenceInMonth.Last, DaysOfWeek = DaysOfWeek.Monday, StartDateTime = D(1, 1) };
             Assert.Equal(new[] { D(5, 25), new DateTime(2027, 5, 31) }, Points(lastMondayOfMay, D(1, 1), 2));
@@ -122,6 +126,11 @@ namespace NightStandClock.Tests
 
             Assert.Equal(new[] { D(1, 5), D(1, 8), D(1, 7, 10) }, periods.Select(p => p.StartDateTime));
             Assert.Equal(new[] { D(1, 5, 2), D(1, 8, 2), D(1, 7, 12) }, periods.Select(p => p.EndDateTime));
+
+            recurrence.StartDateTime = D(1, 5, 7, 30);
+            recurrence.EndDateTime = D(1, 5, 8);
+            periods = recurrence.GetPeriodList(D(1, 5), D(1, 9), changed, deleted);
+            Assert.Equal(new[] { D(1, 5, 7, 30), D(1, 8, 7, 30), D(1, 7, 10) }, periods.Select(p => p.StartDateTime));
             Assert.Empty(new Recurrence { Type = RecurrenceType.None }.GetPeriodList(D(1, 5), D(1, 9), null, null));
         }
 

@@ -15,8 +15,8 @@ namespace EvviTia.Common
         private static bool _isPasswordValidated = false;
         private const String PASSWORD_KEY = "EVVITIAAPPPASSWORD";
         /// <summary>
-        /// This is null until IsPasswordEnabled first reads the settings, and that answer is then
-        /// kept for the rest of the process.
+        /// This is null until IsPasswordEnabled first reads the settings. SetPassword and
+        /// RemovePassword keep it up to date after that.
         /// </summary>
         private static Boolean? _isPasswordEnabled;
 
@@ -46,6 +46,7 @@ namespace EvviTia.Common
         {
             IsolatedStorageSettings settings = IsolatedStorageSettings.ApplicationSettings;
             settings[PASSWORD_KEY] = password;
+            _isPasswordEnabled = true;
             // Save writes the settings to storage at once, so the password is kept even if the app
             // is closed straight away.
             settings.Save();
@@ -57,6 +58,7 @@ namespace EvviTia.Common
             if (settings.Contains(PASSWORD_KEY))
             {
                 settings.Remove(PASSWORD_KEY);
+                _isPasswordEnabled = false;
                 settings.Save();
             }
         }

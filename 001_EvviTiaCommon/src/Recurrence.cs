@@ -194,9 +194,8 @@ namespace EvviTia.Common
 			}
 			else
 			{
-				// This keeps the time and day of currentDate instead of snapping to DayOfMonth.
-				// Later passes snap again, because the next month's target is then on or after it.
-				currentDate = currentDate.AddMonths(Interval);
+				// Moves from the passed occurrence, so the date snaps to DayOfMonth Interval months on.
+				currentDate = GetDayOfMonth(occur.AddMonths(Interval), DayOfMonth);
 			}
 			// AddMonths clamps to shorter months. For example, Jan 31 plus 1 month is Feb 28 or
 			// 29, and the next snap then finds the clamped day.
@@ -331,7 +330,7 @@ namespace EvviTia.Common
 			{
 				// Moves from the occurrence rather than currentDate, so the resulting date stays
 				// on the target month and day.
-				currentDate = occur.AddYears(1);
+				currentDate = GetDayOfMonth(occur.AddYears(1), DayOfMonth);
 			}
 			nextDate = currentDate.AddYears(1);
 		}
@@ -584,9 +583,9 @@ namespace EvviTia.Common
 			{
 				foreach (var recurrenceException in deletedList)
 				{
-					// The exception's date is truncated to midnight, so this matches only
-					// occurrences that fall exactly at 00:00.
-					if (recurrenceException.Date.Date == date) return true;
+					// Both are compared by day, so an exception matches its day's occurrence at any
+					// time.
+					if (recurrenceException.Date.Date == date.Date) return true;
 				}
 			}
 			return false;
@@ -598,7 +597,7 @@ namespace EvviTia.Common
 			{
 				foreach (var recurrenceException in changedList)
 				{
-					if (recurrenceException.Date.Date == date) return true;
+					if (recurrenceException.Date.Date == date.Date) return true;
 				}
 			}
 			return false;
