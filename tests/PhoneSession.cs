@@ -27,11 +27,11 @@ namespace NightStandClock.Tests
         public string Storage { get; private set; }
 
         /// <summary>Starts (or starts again) the app, keeping this session's storage.</summary>
-        public void Start()
+        public void Start(Func<System.Windows.Application> createApp = null)
         {
             // A new process: the app's static view model is created afresh.
             typeof(App).GetField("_viewModel", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Phone.Start(() => new App());
+            Phone.Start(createApp ?? (() => new App()));
         }
 
         /// <summary>Starts the app and dismisses the trial screen.</summary>

@@ -100,6 +100,7 @@ namespace NightStandClock.Tests
                 Phone.AppBar("delete");
                 Assert.StartsWith("SettingsPage", phone.Screen);
                 Assert.DoesNotContain("AlarmToggleSwitch", phone.Screen);
+                Assert.False(App.ViewModel.ThemeViewModel.IsAlarmEnabled);
             }
         }
 
@@ -119,6 +120,8 @@ namespace NightStandClock.Tests
                 Phone.Back();
                 Assert.False(Phone.IsRunning);
                 Assert.True(File.Exists(Path.Combine(phone.Storage, "ApplicationSettings.xml")));
+                // A start that fails before the settings are read leaves them as they were.
+                Assert.ThrowsAny<Exception>(() => phone.Start(() => { new App(); throw new InvalidOperationException("XAML"); }));
 
                 phone.StartPastTrial();
                 PhoneSession.FaceTicked();

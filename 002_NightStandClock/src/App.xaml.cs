@@ -39,7 +39,7 @@ namespace NightStandClock
         public App()
         {
             // Subscribed before InitializeComponent so a failure while loading XAML still reaches
-            // the handler and saves settings.
+            // the handler.
             UnhandledException += Application_UnhandledException;
 
             InitializeComponent();
@@ -177,8 +177,10 @@ namespace NightStandClock
         private void Application_UnhandledException(object sender, ApplicationUnhandledExceptionEventArgs e)
         {
             // Settings are saved before the debugger break so changes are kept even when the
-            // exception ends the process.
-            ViewModel.SaveSettings();
+            // exception ends the process. Before Launching or Activated has created the view model
+            // and loaded them, there is nothing to save.
+            if (_viewModel != null)
+                ViewModel.SaveSettings();
 
             if (Debugger.IsAttached)
             {

@@ -174,8 +174,8 @@ namespace WindowsPhone
                 }
                 catch (Exception ex)
                 {
-                    done.SetException(ex);
                     Unhandled(ex);
+                    done.SetException(ex);
                 }
             });
             return done.Task;

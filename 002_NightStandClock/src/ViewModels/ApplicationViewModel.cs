@@ -579,7 +579,7 @@ namespace NightStandClock.ViewModels
 
         /// <summary>
         /// If the stored value is not an Alarm[], the cast throws and the current list is reused.
-        /// Alarms is rebuilt as a new collection. A one-shot alarm's due time is worked out from
+        /// Alarms is cleared and filled again. A one-shot alarm's due time is worked out from
         /// the hour and minute of SaveDate and AlarmTime. Saved at 23:00 on the 5th with an alarm
         /// at 07:00, it was due at 07:00 on the 6th, and it is disabled if that moment has passed.
         /// Every scheduled entry is then removed, so nothing stays scheduled until SaveSettings
@@ -598,7 +598,7 @@ namespace NightStandClock.ViewModels
                 alarms = Alarms.ToArray();      
             }
 
-            Alarms = new ObservableCollection<Alarm>();
+            Alarms.Clear();
 
             foreach( var alarm in alarms)
             {
@@ -647,8 +647,8 @@ namespace NightStandClock.ViewModels
 			// There is no wrapper property for this flag on this class, so it is written to
 			// ThemeViewModel directly.
 			ThemeViewModel.ShowSeconds = (bool)GetSetting("ShowSeconds", false);
-            // Adds to the freshly built collection raise no AlarmsCollectionChanged, so
-            // IsAlarmEnabled is recomputed here once loading is done.
+            // Each add already raised AlarmsCollectionChanged; IsAlarmEnabled is recomputed once
+            // more here when loading is done.
             UpdateAlarms();
         }
 
