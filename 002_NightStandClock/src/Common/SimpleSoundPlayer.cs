@@ -24,8 +24,11 @@ namespace NightStandClock.Common
             // The current sound is stopped first, so that two rings never overlap.
             Stop();
             // The file name is a path inside the app package, opened through TitleContainer.
-            var stream = TitleContainer.OpenStream(fileName);
-            SoundEffect effect = SoundEffect.FromStream(stream);
+            SoundEffect effect;
+            using (var stream = TitleContainer.OpenStream(fileName))
+            {
+                effect = SoundEffect.FromStream(stream);
+            }
             _soundEffectInstance = effect.CreateInstance();
             _soundEffectInstance.IsLooped = isLooped;
             _soundEffectInstance.Volume = 1.0f;

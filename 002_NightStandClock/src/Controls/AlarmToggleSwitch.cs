@@ -61,6 +61,7 @@ namespace NightStandClock.Controls
             Button actionButton = (this.FindName("ActionButton") as Button);
             if (actionButton != null)
             {
+                actionButton.Click -= ActionButtonClick;
                 actionButton.Click += ActionButtonClick;
             }
         }

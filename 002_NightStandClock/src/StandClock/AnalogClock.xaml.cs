@@ -25,6 +25,9 @@ namespace StandClock
 			dt.Tick += new EventHandler(Clock);
 			dt.Interval = TimeSpan.FromSeconds(1);
 			dt.Start();
+			// The timer runs only while the face is shown.
+			Loaded += (sender, e) => dt.Start();
+			Unloaded += (sender, e) => dt.Stop();
 		}
 
 		private void Clock(object sender, EventArgs e)

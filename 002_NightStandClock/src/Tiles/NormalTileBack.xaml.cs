@@ -28,8 +28,8 @@ namespace NightStandClock.Tiles
             }
             else
             {
-                // "hh" is a 12-hour format with no AM/PM marker, so 07:30 and 19:30 look the same.
-                alarmTime.Text = alarm.AlarmTime.ToString("hh:mm");
+                // "HH" is the 24-hour format, so 07:30 and 19:30 can be told apart.
+                alarmTime.Text = alarm.AlarmTime.ToString("HH:mm");
 
                 alarmStackPanel.Visibility = Visibility.Visible;
                 restStackPanel.Visibility = Visibility.Collapsed;

@@ -35,6 +35,8 @@ namespace NightStandClock.Themes.BinaryClock
         private void BinaryClockControlUnloaded(object sender, RoutedEventArgs e)
         {
             _timer.Stop();
+            _timer.Tick -= Tick;
+            LayoutRoot.Children.Clear();
         }
 
         private void BinaryClockControlLoaded(object sender, RoutedEventArgs e)
