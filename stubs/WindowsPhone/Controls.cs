@@ -40,6 +40,13 @@ namespace System.Windows.Controls
             base.RemoveItem(index);
             _owner.DetachChild(item);
         }
+
+        protected override void ClearItems()
+        {
+            var items = new List<UIElement>(this);
+            base.ClearItems();
+            foreach (var item in items) _owner.DetachChild(item);
+        }
     }
 
     [ContentProperty("Children")]
