@@ -5,10 +5,10 @@ namespace EvviTia.Common
 {
     public static class MathEx
     {
-        public static long DivRem(long a, long b, out long result)
+        public static long DivRem(long a, long b, out long remainder)
         {
             long q = a / b;
-            result = a - b * q;
+            remainder = a - b * q;
             return q;
         }
     }

@@ -480,7 +480,7 @@ namespace EvviTia.Common
 			// Comparing against 'from' is redundant after clamping to start, but it is harmless.
 			if (!optionEndModeOccur && (end <= from || end <= start)) return new Period[0];
 
-			var list = new List<object>();
+			var list = new List<Period>();
 			var count = 0;
 			var currPeriod = StartDateTime;
 			while (true)
@@ -531,7 +531,7 @@ namespace EvviTia.Common
 				}
 			}
 
-			return list.Select(p => (Period)p).ToArray();
+			return list.ToArray();
 		}
 
 		public bool PeriodListIsEmpty(DateTime from, DateTime to)

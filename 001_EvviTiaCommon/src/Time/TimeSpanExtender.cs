@@ -11,9 +11,9 @@ namespace EvviTia.Common.Time
 		public static long DivRem(TimeSpan a, TimeSpan b, out TimeSpan remainder)
 		{
 			long rem;
-			var d = MathEx.DivRem(a.Ticks, b.Ticks, out rem);
+			var quotient = MathEx.DivRem(a.Ticks, b.Ticks, out rem);
 			remainder = new TimeSpan(rem);
-			return d;
+			return quotient;
 		}
 	}
 }
