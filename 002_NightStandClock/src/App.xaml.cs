@@ -109,10 +109,10 @@ namespace NightStandClock
 
             // The tile is redrawn on deactivation so its back shows the alarms as they were just
             // saved.
-            SaveTite();
+            SaveTile();
         }
 
-        private void SaveTite()
+        private void SaveTile()
         {
             // The tile is looked up by the root URI; it may be null when the app is not pinned,
             // which the later check allows for.

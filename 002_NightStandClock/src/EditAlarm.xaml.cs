@@ -199,8 +199,8 @@ namespace NightStandClock
 
         private void DeleteButtonClick(object sender, EventArgs e)
         {
-            var place = App.ViewModel.Alarms.FirstOrDefault(a => a.Id == _id);
-            App.ViewModel.Alarms.Remove(place);
+            var alarm = App.ViewModel.Alarms.FirstOrDefault(a => a.Id == _id);
+            App.ViewModel.Alarms.Remove(alarm);
 
             NavigationService.GoBack();
         }

@@ -427,8 +427,8 @@ namespace NightStandClock
                     {
                         // Each 300 pixels of travel changes the opacity by 1.0; for example, a
                         // 150-pixel swipe changes it by 0.5.
-                        var diffrence = GetPosition(point) - _pointPosition;
-                        var opacity = darkGrid.Opacity - 1 / 300.0 * diffrence;
+                        var difference = GetPosition(point) - _pointPosition;
+                        var opacity = darkGrid.Opacity - 1 / 300.0 * difference;
                         // Opacity stays between 0 and 0.7, so the clock never becomes fully
                         // hidden.
                         if (opacity < 0) opacity = 0;

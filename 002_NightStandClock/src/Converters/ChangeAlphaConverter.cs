@@ -10,15 +10,15 @@ namespace NightStandClock.Converters
         {
             if (value != null)
             {
-                var s = ((string)parameter).Replace("0x", string.Empty);
-                var t = ((SolidColorBrush)value).Color;
-                t.A = Byte.Parse(s, System.Globalization.NumberStyles.HexNumber);
+                var alpha = ((string)parameter).Replace("0x", string.Empty);
+                var color = ((SolidColorBrush)value).Color;
+                color.A = Byte.Parse(alpha, System.Globalization.NumberStyles.HexNumber);
                 if (targetType == typeof(Brush))
                 {
-                    return new SolidColorBrush(t);
+                    return new SolidColorBrush(color);
                 }
 
-                return t;
+                return color;
             }
 
             return value;

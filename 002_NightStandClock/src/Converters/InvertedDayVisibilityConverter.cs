@@ -16,9 +16,9 @@ namespace NightStandClock.Converters
             {
                 // Throws unless value is a boxed int and parameter is a numeric string; value 3
                 // with parameter "3" gives Collapsed.
-                int date = (int)value;
+                int day = (int)value;
 
-                if (date == int.Parse((string)parameter))
+                if (day == int.Parse((string)parameter))
                 {
                     return Visibility.Collapsed;
                 }

@@ -14,8 +14,8 @@ namespace NightStandClock.Converters
             else
                 minValue = DateTime.Now.Minute;
 
-            int t = 360 * minValue / 60;
-            return t;
+            int angle = 360 * minValue / 60;
+            return angle;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -27,9 +27,9 @@ namespace NightStandClock.Converters
             double minutes = date.Hour * 60 + date.Minute;
             // Half a degree per minute, with hours not wrapped: 15:30 is 930 minutes and 465
             // degrees, one full turn past 105.
-            double value1 = 360.0 * minutes / ((12 * 60));
+            double angle = 360.0 * minutes / (12 * 60);
 
-            return value1;
+            return angle;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

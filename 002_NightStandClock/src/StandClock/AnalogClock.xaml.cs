@@ -14,20 +14,20 @@ namespace StandClock
 {
 	public partial class AnalogClock
 	{
-		private readonly DispatcherTimer dt;
+		private readonly DispatcherTimer _timer;
 
 		public AnalogClock()
 		{
 			InitializeComponent();
 
-			dt = new DispatcherTimer();
+			_timer = new DispatcherTimer();
 			InitializeComponent();
-			dt.Tick += new EventHandler(Clock);
-			dt.Interval = TimeSpan.FromSeconds(1);
-			dt.Start();
+			_timer.Tick += new EventHandler(Clock);
+			_timer.Interval = TimeSpan.FromSeconds(1);
+			_timer.Start();
 			// The timer runs only while the face is shown.
-			Loaded += (sender, e) => dt.Start();
-			Unloaded += (sender, e) => dt.Stop();
+			Loaded += (sender, e) => _timer.Start();
+			Unloaded += (sender, e) => _timer.Stop();
 		}
 
 		private void Clock(object sender, EventArgs e)

@@ -12,10 +12,10 @@ namespace NightStandClock.Themes
         {
             InitializeComponent();
 
-            Loaded += AnalogClockLandscapeLoaded;
+            Loaded += LocalAnalogClockPortraitLoaded;
         }
 
-        private void AnalogClockLandscapeLoaded(object sender, RoutedEventArgs e)
+        private void LocalAnalogClockPortraitLoaded(object sender, RoutedEventArgs e)
         {
         }
 

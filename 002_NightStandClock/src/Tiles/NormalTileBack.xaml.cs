@@ -12,7 +12,7 @@ namespace NightStandClock.Tiles
         {
             InitializeComponent();
 
-            // The alarm data is read once, when the tile is built; SaveTite builds a new instance
+            // The alarm data is read once, when the tile is built; SaveTile builds a new instance
             // on each deactivation.
             SetAlarmData();
         }

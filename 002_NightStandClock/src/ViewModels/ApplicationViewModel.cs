@@ -333,9 +333,9 @@ namespace NightStandClock.ViewModels
             var wc = WeatherCodes.FirstOrDefault(c => c.Code == weatherCode);
             if (wc != null)
             {
-                var temeperature = ( UseCelsius ? tempC + "°C" : tempF + "°");
-                ThemeViewModel.WeatherTemperature = temeperature;
-                ThemeViewModel.WeatherDetails = String.Format("{0}, {1}",temeperature , wc.Description);
+                var temperature = ( UseCelsius ? tempC + "°C" : tempF + "°");
+                ThemeViewModel.WeatherTemperature = temperature;
+                ThemeViewModel.WeatherDetails = String.Format("{0}, {1}",temperature , wc.Description);
 
                 // The day icon is used only strictly after 05:00 and strictly before 20:00. So
                 // 19:59 shows the day icon, while exactly 05:00 and 20:00 show the night one.
@@ -466,14 +466,14 @@ namespace NightStandClock.ViewModels
             // The theme is stored as the enum's integer value, which is the form LoadSettings
             // compares against.
             SetSetting("ClockTheme",(int)CurrentTheme.Theme);
-            SetSetting("Use24HoursMode", (bool)Use24HoursMode);
+            SetSetting("Use24HoursMode", Use24HoursMode);
             SetSetting("ShowDate", ThemeViewModel.ShowDate);
             SetSetting("ShowSeconds", ThemeViewModel.ShowSeconds);
-            SetSetting("ShowWeather", (bool)ShowWeather);
-            SetSetting("UseCelsius", (bool)UseCelsius);            
-            SetSetting("UseLiveTile", (bool)UseLiveTile);
-            SetSetting("UseInvertedTile", (bool)UseInvertedTile);
-            SetSetting("UseLocation", (bool)UseLocation);
+            SetSetting("ShowWeather", ShowWeather);
+            SetSetting("UseCelsius", UseCelsius);            
+            SetSetting("UseLiveTile", UseLiveTile);
+            SetSetting("UseInvertedTile", UseInvertedTile);
+            SetSetting("UseLocation", UseLocation);
 
             // Logging runs inside a catch-all, so an analytics failure never surfaces after the
             // settings have been written.

@@ -152,19 +152,19 @@ namespace NightStandClock.Themes.BinaryClock
             units = n%10;
         }
 
-        private void HighLightBulbs(IList<Dot> d, int s, int total)
+        private void HighLightBulbs(IList<Dot> dots, int value, int total)
         {
-            string bin = string.Format(Convert.ToString(s, 2)).PadLeft(total, '0');
+            string bin = Convert.ToString(value, 2).PadLeft(total, '0');
             for (int i = bin.Length; i > 0; i--)
             {
-                string index = bin.Substring(bin.Length - 1, 1);
-                if (index == "1")
+                string bit = bin.Substring(bin.Length - 1, 1);
+                if (bit == "1")
                 {
-                    d[i - 1].On();
+                    dots[i - 1].On();
                 }
                 else
                 {
-                    d[i - 1].Off();
+                    dots[i - 1].Off();
                 }
                 bin = bin.Substring(0, bin.Length - 1);
             }

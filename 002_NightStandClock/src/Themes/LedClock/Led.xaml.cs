@@ -57,7 +57,6 @@ namespace NightStandClock.Themes.LedClock
                 // over the font size: Width 135 with FontSize 27 gives 1350 pixels.
                 var target = new System.Windows.Media.Imaging.WriteableBitmap((int)(270* Width / this.FontSize), 270);
 
-                var brush = DigitsForeground;
                 NightStandClock.Common.BitmapFont.DrawString(target, text, 1 , 1 , "Digits", 270 ,((SolidColorBrush)DigitsForeground).Color);
                 ledImage.Source = target;
             }
@@ -73,9 +72,9 @@ namespace NightStandClock.Themes.LedClock
         {
             if (sender != null)
             {
-                var font = (Led)sender;
+                var led = (Led)sender;
                 // A null new value is drawn as "0".
-                font.DrawText(((object)e.NewValue ?? (object)0).ToString());
+                led.DrawText((e.NewValue ?? 0).ToString());
             }
         }
 
@@ -83,8 +82,8 @@ namespace NightStandClock.Themes.LedClock
         {
             if (sender != null)
             {
-                var font = (Led)sender;
-                font.DrawText(font.Text);
+                var led = (Led)sender;
+                led.DrawText(led.Text);
             }
         }
     }
